@@ -1,0 +1,48 @@
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Interfaces;
+using AlrivelSchooling.Models;
+using AlrivelSchooling.Models.Enums;
+using AlrivelSchooling.PostDtos;
+
+namespace MercuryClient.Data;
+/// <summary>
+/// A thin pass-through to the "enrollment" API with no local caching.
+/// </summary>
+public class ClientApplication : IEnrollment
+{
+    const string url = "enrollment";// should be controller name
+    Client __client;
+    public ClientApplication(Client client)
+    {
+        __client = client;
+    }
+
+    public async Task<OperationResult?> AddAsync(EnrollmentApplicationPost application)
+    {
+        return await __client.PostAsync(url, application);
+    }
+
+    public async Task<IEnumerable<ApplicationDto>?> GetAllAsync()
+    {
+        return await __client.GetAsync<IEnumerable<ApplicationDto>>(url);
+    }
+
+    /// <summary>
+    /// The enum is sent by its name, as ToString gives it, in the query string.
+    /// </summary>
+    public async Task<IEnumerable<ApplicationDto>?> GetAllAsync(StatusOfApplication status)
+    {
+        return await __client.GetAsync<IEnumerable<ApplicationDto>>($"{url}/applications-by-status?status={status}");
+    }
+
+    public async Task<EnrollmentApplication?> GetApplicationAsync(long id)
+    {
+        return await __client.GetAsync<EnrollmentApplication>($"{url}/{id}");
+    }
+
+    public async Task<OperationResult?> ProcessAsync(EnrollmentApplicationPost application)
+    {
+        // This goes to a dedicated "put" route, sent as a POST.
+        return await __client.PutAsync("enrollment/put", application);
+    }
+}

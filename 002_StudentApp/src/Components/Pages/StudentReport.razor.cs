@@ -1,0 +1,88 @@
+using AlrivelComponents.Components;
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Models;
+using MercuryClient.Repos;
+using Microsoft.AspNetCore.Components;
+using System.Text.Json;
+
+namespace StudentApp.Components.Pages
+{
+    public partial class StudentReport
+    {
+        [Parameter] public long ExamId { get; set; }
+        [Parameter] public string StudentId { get; set; } = string.Empty;
+        [Inject] private State State { get; set; }
+        [Inject] private ClientAccount acc { get; set; }
+        [Inject] private ClientExam xam { get; set; }
+        [Inject] private ClientReport report { get; set; }
+
+        private ReportCard? reportCard;
+        private byte[] pdf = null;
+        private bool busy;
+        private double bal;
+        private bool isRed = false;
+        private Exam exam = new Exam();
+        private IEnumerable<Exam> exams;
+        private bool showProfile = false;
+        private string teacherId = string.Empty;
+
+        protected override async Task OnParametersSetAsync()
+        {
+            var x = await acc.GetBalanceAsync(State.Student?.AccountNumber);
+            if (x.IsSuccess && x.Model is not null)
+            {
+                var y = JsonSerializer.Deserialize<double>(x.Model.ToString()!);
+                State.Balance ??= y;
+                this.bal = State.Balance ?? 0;
+            }
+
+            exams = await xam.GetExamsAsync(this.StudentId);
+            await GetEntries();
+        }
+
+        private async Task GetEntries()
+        {
+            if (ExamId > 0 && !string.IsNullOrEmpty(StudentId))
+            {
+                busy = true;
+                StateHasChanged();
+                this.exam = exams?.Where(x => x.Id == this.ExamId).FirstOrDefault() 
+                        ?? new Exam();
+
+                this.isRed = this.exam.SuppressResults && this.bal > 0;
+
+                if(!this.isRed) {
+                    this.reportCard = await this.report.GetReportCardAsync(
+                                                this.StudentId,
+                                                this.ExamId);
+                }
+
+                busy = false;
+                StateHasChanged();
+            }
+        }
+
+        private async Task GetPdf()
+        {
+            if (reportCard is not null)
+            {
+                busy = true;
+                StateHasChanged();
+                reportCard.Student.Password = reportCard.Student.Id;
+                reportCard.Student.Phone = reportCard.Student.Id;
+                reportCard.Student.NatId = reportCard.Student.Id;
+
+                this.pdf = await report.GetPdfAsync(reportCard);
+                busy = false;
+                StateHasChanged();
+            }
+        }
+
+        private void ShowTeacherProfile(string teacherId)
+        {
+            this.teacherId = teacherId;
+            this.showProfile = true;
+            StateHasChanged();
+        }
+    }
+}
