@@ -1,5 +1,4 @@
-using AlrivelComponents;
-using AlrivelSchooling.Dtos;
+using KadSchooling.Dtos;
 using MercuryClient.Data;
 using MercuryClient.Repos;
 
@@ -41,10 +40,9 @@ public static class MauiProgram
             .AddTransient<ClientForm>();
 
 
-        // Scoped means one instance per BlazorWebView. The stage pages share AlrivelState through
+        // Scoped means one instance per BlazorWebView. The stage pages share State through
         // it, which is how form progress carries across stages.
-        builder.Services.AddScoped<AlrivelState>()
-                                .AddScoped<State>();
+        builder.Services.AddScoped<State>();
 
         return builder.Build();
 	}

@@ -1,6 +1,7 @@
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Models;
+using KadSchooling.Dtos;
+using KadSchooling.Models;
 using Newtonsoft.Json;
+using System.Net.Http.Json;
 
 namespace MercuryClient.Data;
 /// <summary>
@@ -22,7 +23,7 @@ public class Client
     /// Sends a POST even though the name says put. On any exception, including a non-JSON body, the
     /// result is default(T), so callers cannot tell a failure from an empty reply.
     /// </summary>
-    public async Task<T?> GetAsPutAsync<T>(string path, object model)
+    public async Task<T?> GetAsPutAsync<T>(string path, object? model = null)
     {
         try
         {
@@ -69,7 +70,7 @@ public class Client
     /// <summary>
     /// Returns null on a network or parse failure and only writes the message to the console.
     /// </summary>
-    public async Task<OperationResult?> PostAsync(string path, object model)
+    public async Task<OperationResult?> PostAsync(string path, object? model = null)
     {
         try
         {
@@ -180,7 +181,7 @@ public class Client
         {
             _client.DefaultRequestHeaders.Remove("ApiKey");
         }
-        this._client.DefaultRequestHeaders.Add("ApiKey", AlrivelSchooling.Dtos.Extensions.SetApiKey());
+        this._client.DefaultRequestHeaders.Add("ApiKey", KadSchooling.Dtos.Extensions.SetApiKey());
     }
     public class Env
     {

@@ -1,7 +1,7 @@
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Interfaces;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.PostDtos;
+using KadSchooling.Dtos;
+using KadSchooling.Interfaces;
+using KadSchooling.Models;
+using KadSchooling.PostDtos;
 
 namespace MercuryClient.Data;
 /// <summary>
@@ -11,9 +11,9 @@ namespace MercuryClient.Data;
 public class ClientAdminComment : IAdminComment
 {
     Client __client;
-    AlrivelSchooling.Dtos.State _state;
+    KadSchooling.Dtos.State _state;
     const string url = "adminexamcomments";
-    public ClientAdminComment(Client getter, AlrivelSchooling.Dtos.State State)
+    public ClientAdminComment(Client getter, KadSchooling.Dtos.State State)
     {
         __client = getter;
         _state = State;

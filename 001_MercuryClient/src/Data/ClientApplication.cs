@@ -1,8 +1,8 @@
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Interfaces;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.Models.Enums;
-using AlrivelSchooling.PostDtos;
+using KadSchooling.Dtos;
+using KadSchooling.Interfaces;
+using KadSchooling.Models;
+using KadSchooling.Models.Enums;
+using KadSchooling.PostDtos;
 
 namespace MercuryClient.Data;
 /// <summary>

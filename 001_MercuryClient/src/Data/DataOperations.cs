@@ -1,4 +1,4 @@
-using AlrivelSchooling.Interfaces;
+using KadSchooling.Interfaces;
 using System.Text.Json;
 
 namespace MercuryClient.Data;

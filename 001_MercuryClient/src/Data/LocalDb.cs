@@ -1,10 +1,10 @@
 using Microsoft.JSInterop;
-using AlrivelSchooling.Models;
+using KadSchooling.Models;
 using System.Text.Json;
-using AlrivelSchooling.Models.Security;
-using AlrivelSchooling.Services;
+using KadSchooling.Models.Security;
+using KadSchooling.Services;
 using MercuryClient;
-using AlrivelSchooling.Dtos;
+using KadSchooling.Dtos;
 
 namespace MercuryClient.Data;
 
@@ -14,12 +14,12 @@ public class LocalDb<T>
     Client __client;
 
     IJSRuntime _js;
-    AlrivelSchooling.Dtos.State _state;
+    KadSchooling.Dtos.State _state;
     /// <summary>
     /// Caches one list per type in browser localStorage. On a cache miss it fills the cache from
     /// the server.
     /// </summary>
-    public LocalDb(Client getter, IJSRuntime js, AlrivelSchooling.Dtos.State State)
+    public LocalDb(Client getter, IJSRuntime js, KadSchooling.Dtos.State State)
     {
         __client = getter;
         _js = js;
@@ -63,7 +63,7 @@ public class LocalDb<T>
         names.Add(GetName(typeof(AssignmentDto)));
         names.Add(GetName(typeof(Class)));
         names.Add(GetName(typeof(Exam)));
-        names.Add(GetName(typeof(AlrivelSchooling.Models.Form)));
+        names.Add(GetName(typeof(KadSchooling.Models.Form)));
         names.Add(GetName(typeof(NewsDto)));
         names.Add(GetName(typeof(StudentDto)));
         names.Add(GetName(typeof(Subject)));
@@ -144,7 +144,7 @@ public class LocalDb<T>
                 return $"klasses/local-data?teacherId={_state.Id}";
             case Type t when t == typeof(Exam):
                 return $"exams/local-data";
-            case Type t when t == typeof(AlrivelSchooling.Models.Form):
+            case Type t when t == typeof(KadSchooling.Models.Form):
                 return $"forms/local-data";
             case Type t when t == typeof(NewsDto):
                 return $"news/local-data";

@@ -66,7 +66,7 @@ public class ClientTeacher : ITeacher
 
 		if (teacher is not null)
 		{
-			teacher.Password = Encryption.Decrypt(teacher.Password!);
+			teacher.Password = Extensions.Decrypt(teacher.Password!);
 		}
 
 		return teacher;

@@ -1,8 +1,8 @@
 using System.Text.Json;
-using AlrivelComponents.Components;
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.ResultDtos;
+using KadComponents.Components;
+using KadSchooling.Dtos;
+using KadSchooling.Models;
+using KadSchooling.ResultDtos;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -1,9 +1,9 @@
 using System.Linq.Expressions;
-using AlrivelComponents.Components;
-using AlrivelSchooling;
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.ResultDtos;
+using KadComponents.Components;
+using KadSchooling;
+using KadSchooling.Dtos;
+using KadSchooling.Models;
+using KadSchooling.ResultDtos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

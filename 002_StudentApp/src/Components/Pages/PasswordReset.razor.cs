@@ -1,8 +1,8 @@
 using System.Linq.Expressions;
-using AlrivelComponents.Components;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.Models.Enums;
-using AlrivelSchooling.PostDtos;
+using KadComponents.Components;
+using KadSchooling.Models;
+using KadSchooling.Models.Enums;
+using KadSchooling.PostDtos;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

@@ -1,4 +1,4 @@
-using AlrivelSchooling.Dtos;
+using KadSchooling.Dtos;
 using Microsoft.AspNetCore.Components;
 
 namespace StudentApp.Components.Pages;

@@ -1,6 +1,6 @@
-using AlrivelComponents.Components;
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Models;
+using KadComponents.Components;
+using KadSchooling.Dtos;
+using KadSchooling.Models;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using System.Text.Json;

@@ -1,8 +1,8 @@
 using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
-using AlrivelSchooling.Models;
-using AlrivelSchooling.PostDtos;
+using KadSchooling.Models;
+using KadSchooling.PostDtos;
 
 namespace StudentApp.Components.Pages.Applications
 {
@@ -10,7 +10,7 @@ namespace StudentApp.Components.Pages.Applications
     {
         [Parameter]
         public RenderFragment Content { get; set; }
-        [Inject] AlrivelSchooling.Dtos.State State { get; set; }
+        [Inject] KadSchooling.Dtos.State State { get; set; }
         [Inject] NavigationManager nav { get; set; }
         EnrollmentApplicationPost application = new EnrollmentApplicationPost();
         protected override void OnParametersSet()

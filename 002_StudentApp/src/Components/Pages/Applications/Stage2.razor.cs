@@ -1,8 +1,8 @@
 namespace StudentApp.Components.Pages.Applications;
 
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.PostDtos;
-using AlrivelSchooling.Models.Enums;
+using KadSchooling.Dtos;
+using KadSchooling.PostDtos;
+using KadSchooling.Models.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using StudentApp.Components.Layout;

@@ -2,15 +2,15 @@ namespace StudentApp.Components.Pages.Applications
 {
     using System;
     using System.Linq.Expressions;
-    using AlrivelSchooling.Dtos;
-    using AlrivelSchooling.PostDtos;
-    using AlrivelSchooling.Models.Enums;
+    using KadSchooling.Dtos;
+    using KadSchooling.PostDtos;
+    using KadSchooling.Models.Enums;
     using Microsoft.AspNetCore.Components;
     using Microsoft.AspNetCore.Components.Forms;
     using Microsoft.AspNetCore.Components.Rendering;
     using Microsoft.AspNetCore.Components.Web;
     using StudentApp.Components.Layout;
-    using AlrivelSchooling.Models;
+    using KadSchooling.Models;
 
     [Layout(typeof(LogInLayout))]
     [Route("/apply/3")]
@@ -120,7 +120,7 @@ namespace StudentApp.Components.Pages.Applications
             // be clicked until the post finishes.
             if (busy)
             {
-                builder.OpenComponent<AlrivelComponents.Components.Busy>(73);
+                builder.OpenComponent<KadComponents.Components.Busy>(73);
                 builder.AddComponentParameter(74, "Inline", true);
                 builder.AddComponentParameter(75, "Visible", busy);
                 builder.CloseComponent();

@@ -1,8 +1,8 @@
-using AlrivelSchooling.Models;
-using AlrivelSchooling.PostDtos;
-using AlrivelSchooling.ResultDtos;
-using AlrivelSchooling.Dtos;
-using AlrivelComponents.Components;
+using KadSchooling.Models;
+using KadSchooling.PostDtos;
+using KadSchooling.ResultDtos;
+using KadSchooling.Dtos;
+using KadComponents.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

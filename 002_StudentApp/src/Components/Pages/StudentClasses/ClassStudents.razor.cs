@@ -1,10 +1,10 @@
-using AlrivelSchooling.ResultDtos;
-using AlrivelSchooling.Dtos;
-using AlrivelComponents.Components;
+using KadSchooling.ResultDtos;
+using KadSchooling.Dtos;
+using KadComponents.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using AlrivelSchooling.Models;
+using KadSchooling.Models;
 using MercuryClient.Repos;
 
 namespace StudentApp.Components.Pages.StudentClasses

@@ -1,6 +1,6 @@
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.ResultDtos;
-using AlrivelComponents.Components;
+using KadSchooling.Dtos;
+using KadSchooling.ResultDtos;
+using KadComponents.Components;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

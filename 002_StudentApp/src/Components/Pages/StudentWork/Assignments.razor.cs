@@ -66,7 +66,7 @@ public class Assignments : ComponentBase
                     page.OpenElement(15, "div");
                     page.AddAttribute(16, "class", "card text-center thumb-item");
                     page.OpenElement(17, "a");
-                    page.AddAttribute(18, "href", "/assignments/download/" + x.Id.ToString());
+                    page.AddAttribute(18, "href", "/assignments/answer/" + x.Id.ToString());
                     page.OpenElement(19, "div");
                     page.AddAttribute(20, "class", "card-body " + y);
                     page.OpenComponent<Thumb>(21);

@@ -1,6 +1,6 @@
 using AlrivelComponents;
-using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Dtos.Applications;
+using KadSchooling.Dtos;
+using KadSchooling.Dtos.Applications;
 using MercuryClient.Data;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
