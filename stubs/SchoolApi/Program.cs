@@ -195,11 +195,11 @@ public static class ApiServer
             return Results.Json(Convert.ToBase64String(Pdf.Render(lines)));
         });
 
-        // Statistic of the posted marks (their percentages).
+        // Statistic of the posted marks (their percentages); a score of 0 is work not marked yet, as on the marks page.
         api.MapPost("marks/statistic", async (HttpRequest request) =>
         {
             var post = await Body(request) as JsonObject;
-            var marks = (post?["marks"] as JsonArray ?? []).Select(x => (int)Num(x?["percentage"])).ToList();
+            var marks = (post?["marks"] as JsonArray ?? []).Where(x => Num(x?["score"]) != 0).Select(x => (int)Num(x?["percentage"])).ToList();
             return Results.Json(new JsonObject
             {
                 ["count"] = marks.Count,
