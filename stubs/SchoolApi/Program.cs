@@ -1,4 +1,5 @@
 // Stand-in for the school's API server (which can't be had): answers what MercuryClient sends, from an in-memory store.
+using System.Net;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static SchoolApi.Store;
@@ -218,6 +219,42 @@ public static class ApiServer
             if (request.Query.Count == 0 && store.Find(res, sub) is { } item) return Results.Json(store.View(res, item));
             if (!Regex.IsMatch(sub, "^[A-Za-z-]+$")) return Results.NotFound();
             var items = store.Items(res).Where(x => Matches(x, Query(request)));
+            string? Q(string key) => request.Query[key].FirstOrDefault();
+
+            // Yes/no, numbers, text and documents, by the shape of the path, computed from the store.
+            switch (sub)
+            {
+                case "authenticate":
+                    return Results.Json(store.Find(res, Q("id")) is { } user && Str(user["password"]) == Q("password"));
+                case "exists":
+                    return Results.Json(store.Items(res).Any(x => Matches(x, Query(request), strict: true)));
+                case "is-today-marked":
+                    return Results.Json(store.Items(res).Any(x => Matches(x, Query(request), strict: true)
+                        && DateTime.TryParse(Str(x["date"]), out var date) && date.Date == DateTime.Today));
+                case "teacher-entries":
+                    return Results.Json(items.Count());
+                case "score":
+                    return Results.Json(store.Items("teacherassessments").Where(x => Matches(x, Query(request), strict: true))
+                        .Select(x => Num(x["score"])).DefaultIfEmpty(0).Average());
+                case "pwd":
+                    return store.Find(res, Q("id")) is { } owner ? Results.Text(Str(owner["password"])) : Results.NotFound();
+                case "new-number":
+                    var last = store.Items(res).Select(x => Regex.Match(Str(x["id"]) ?? "", @"^(.*?)(\d+)$")).Where(m => m.Success)
+                        .MaxBy(m => long.Parse(m.Groups[2].Value));
+                    var digits = last?.Groups[2].Value ?? "0";
+                    return Results.Text(last?.Groups[1].Value + (long.Parse(digits) + 1).ToString(new string('0', digits.Length)));
+                case "pdf-crit": // the work of the classes that the teacher teaches
+                    return Results.Text(Convert.ToBase64String(Pdf.Render(Lines(store.Items(res)
+                        .Where(x => Eq(store.Find("classes", Str(x["classId"]))?["teacherId"], Q("teacherId")))))));
+            }
+            if (sub.StartsWith("total-"))
+                return Results.Json(store.Items(res).Count(x => sub switch
+                {
+                    "total-holidays" => Eq(x["isHoliday"], "true"),
+                    "total-normal-days" => !Eq(x["isHoliday"], "true"),
+                    _ => true,
+                }));
+            if (sub.Contains("html")) return Results.Content(Table(items), "text/html");
             if (!Singles.Contains(sub)) return List(res, items);
             return items.FirstOrDefault() is { } one ? Results.Json(store.View(res, one)) : Results.NotFound();
         });
@@ -228,7 +265,12 @@ public static class ApiServer
         {
             var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
             var res = segments.FirstOrDefault() ?? "";
-            switch (await Body(request))
+            var body = await Body(request);
+            // A document of the posted body, or of the stored items of the resource when there is no body.
+            IEnumerable<JsonObject> rows = body switch { JsonObject o => [o], JsonArray a => a.OfType<JsonObject>(), _ => store.Items(res) };
+            if (path.EndsWith("pdf")) return Results.Json(Convert.ToBase64String(Pdf.Render(Lines(rows))));
+            if (path.EndsWith("html")) return Results.Content(Table(rows), "text/html");
+            switch (body)
             {
                 case JsonArray array:
                     foreach (var x in array.OfType<JsonObject>()) store.Upsert(res, x);
@@ -259,6 +301,17 @@ public static class ApiServer
         // Not JSON: given back as a string value, which no route takes as an item.
         try { return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text); }
         catch (System.Text.Json.JsonException) { return JsonValue.Create(text); }
+    }
+
+    /// <summary>The items' values, one line each.</summary>
+    static IEnumerable<string> Lines(IEnumerable<JsonObject> items) => items.SelectMany(x => x.Select(p => $"{p.Key}: {Str(p.Value)}"));
+
+    /// <summary>An HTML table of the items: a header row of their property names, then a row an item.</summary>
+    static string Table(IEnumerable<JsonObject> items)
+    {
+        var keys = items.SelectMany(x => x.Select(p => p.Key)).Distinct().ToList();
+        string Row(string cell, IEnumerable<string?> values) => "<tr>" + string.Concat(values.Select(v => $"<{cell}>{WebUtility.HtmlEncode(v)}</{cell}>")) + "</tr>";
+        return "<table>" + Row("th", keys) + string.Concat(items.Select(x => Row("td", keys.Select(k => Str(x[k]))))) + "</table>";
     }
 
     static string Day(JsonNode? date) => DateTime.TryParse(Str(date), out var d) ? d.ToString("dd/MM/yyyy") : "";

@@ -28,9 +28,10 @@ public sealed partial class Store
 
     public JsonObject? Find(string res, string? id) => Items(res).FirstOrDefault(x => Eq(x["id"], id));
 
-    /// <summary>True when every query value equals the item's property of that name (a key the item lacks is not a filter).</summary>
-    public static bool Matches(JsonObject item, IEnumerable<KeyValuePair<string, string>> query) =>
-        query.All(q => !TryGet(item, q.Key, out var v) || Eq(v, q.Value));
+    /// <summary>True when every query value equals the item's property of that name (a key the item lacks is not a filter,
+    /// unless <paramref name="strict"/>).</summary>
+    public static bool Matches(JsonObject item, IEnumerable<KeyValuePair<string, string>> query, bool strict = false) =>
+        query.All(q => TryGet(item, q.Key, out var v) ? Eq(v, q.Value) : !strict);
 
     public static bool TryGet(JsonObject item, string key, out JsonNode? value)
     {
