@@ -18,7 +18,7 @@ public class AddAnswerTests : PageTest
         page.WaitForAssertion(() => Assert.Equal("answer.txt", page.Find("strong").TextContent));
 
         page.Find("button.btn-danger").Click();
-        page.Find(".pop button.btn-primary").Click();
+        page.WaitForElement(".pop button.btn-primary").Click();
         page.WaitForAssertion(() => Assert.NotNull(page.Find("#file")));
         Assert.DoesNotContain("answer.txt", page.Markup);
     }

@@ -11,9 +11,9 @@ public class ClassMarksTests : PageTest
         await SignInAsync("S1001");
         var page = Render<ClassMarks>(p => p.Add(x => x.Class, "4A-MATH"));
 
-        page.WaitForAssertion(() => Assert.Equal("Tariro Moyo's Mathematics Marks", page.Find("h3").TextContent));
+        page.WaitForAssertion(() => Assert.Equal(["2", "78.5", "85", "72"], page.FindAll("table:not(.table-striped) td").Select(x => x.TextContent)));
+        Assert.Equal("Tariro Moyo's Mathematics Marks", page.Find("h3").TextContent);
         Assert.Equal(["Graphs homework", "Quadratic equations test", "Algebra exercise"], page.FindAll(".table-striped td:nth-child(2)").Select(x => x.TextContent));
-        Assert.Equal(["2", "78.5", "85", "72"], page.FindAll("table:not(.table-striped) td").Select(x => x.TextContent));
         Assert.Equal("0,15 10,28 20,100", page.Find("polyline").GetAttribute("points"));
     }
 }

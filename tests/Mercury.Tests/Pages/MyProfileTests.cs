@@ -11,7 +11,7 @@ public class MyProfileTests : PageTest
     {
         await SignInAsync("S1001");
         var page = Render<MyProfile>();
-        page.WaitForAssertion(() => Assert.Contains("ACC-1001", page.Markup));
+        page.WaitForAssertion(() => Assert.Contains("Form 4A", page.Markup));
         page.Find("#phone").Change(phone);
         page.Find("#email").Change("tariro.new@example.com");
         page.Find("#pwd").Change("newpass1");
@@ -25,7 +25,7 @@ public class MyProfileTests : PageTest
     {
         var page = await SaveAsync("+263779998877");
 
-        Assert.Contains("Form 4A", page.Markup);
+        Assert.Contains("ACC-1001", page.Markup);
         Assert.Contains("63-1001001-A-12", page.Markup);
         page.WaitForAssertion(() => Assert.Contains("Successfully edited the account.", page.Markup));
         var students = Services.GetRequiredService<ClientStudent>();
