@@ -19,11 +19,15 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     protected readonly WebApplication Api = ApiServer.Build("http://127.0.0.1:0", Settings.ApiKey);
     protected State State => Services.GetRequiredService<State>();
 
+    // Test classes run in parallel, and the app builder fills MAUI's static handler mappers, which take no concurrent writes.
+    static readonly object Building = new();
+
     static PageTest() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
 
     protected PageTest()
     {
-        var app = MauiProgram.CreateMauiApp();
+        Microsoft.Maui.Hosting.MauiApp app;
+        lock (Building) app = MauiProgram.CreateMauiApp();
         // bUnit's own JS runtime and navigation stay; the app's registrations come after the rest of bUnit's, so they win.
         var factory = typeof(ServiceProvider).GetProperty("CallSiteFactory", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(app.Services)!;
         foreach (var service in (ServiceDescriptor[])factory.GetType().GetField("_descriptors", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(factory)!)
