@@ -56,9 +56,10 @@ public static class ApiServer
         var api = app.MapGroup("/api");
         IResult List(string res, IEnumerable<JsonObject> items) => Results.Json(new JsonArray([.. items.Select(x => store.View(res, x))]));
 
-        // Students: log-in, password reset, profile edit.
-        api.MapGet("students/authenticate", (string? id, string? password) =>
-            store.Find("students", id) is { } s && Eq(s["isActive"], "true") && Str(s["password"]) == password);
+        // Log-in of students (active ones only), teachers and borrowers, with the credentials in the body; password reset, profile edit.
+        api.MapPost("{res}/authenticate", async (string res, HttpRequest request) =>
+            await Body(request) is JsonObject login && store.Find(res, Str(login["id"])) is { } user && Str(user["password"]) == Str(login["password"])
+                && (res != "students" || Eq(user["isActive"], "true")));
 
         api.MapGet("students/send-auth-code", (string? studentId, string? authType) =>
         {
@@ -224,8 +225,6 @@ public static class ApiServer
             // Yes/no, numbers, text and documents, by the shape of the path, computed from the store.
             switch (sub)
             {
-                case "authenticate":
-                    return Results.Json(store.Find(res, Q("id")) is { } user && Str(user["password"]) == Q("password"));
                 case "exists":
                     return Results.Json(store.Items(res).Any(x => Matches(x, Query(request), strict: true)));
                 case "is-today-marked":

@@ -58,14 +58,18 @@ public class ClientTests
     }
 
     [Fact]
-    public async Task A_failed_call_gives_null_or_default()
+    public async Task A_failed_call_gives_default_or_a_failed_result()
     {
         var (client, _) = Make(HttpStatusCode.InternalServerError, "<html>error</html>");
 
-        Assert.False(await client.GetAsync<bool>("students/authenticate?id=1&password=x"));
+        Assert.False(await client.GetAsync<bool>("students/exists?id=1"));
         Assert.Null(await client.GetAsync<List<Exam>>("exams"));
-        Assert.Null(await client.PostAsync("exams", new { }));
         Assert.Null(await client.GetAsPutAsync<OperationResult>("exams/put", new { }));
+        foreach (var result in new[] { await client.PostAsync("exams", new { }), await client.PutAsync("exams/put", new { }) })
+        {
+            Assert.False(result!.IsSuccess);
+            Assert.StartsWith("'<' is an invalid start of a value.", result.Message);
+        }
     }
 
     [Fact]

@@ -102,13 +102,74 @@ public class RepoTests
     }
 
     [Fact]
-    public async Task Only_active_forms_are_listed_whatever_the_flag()
+    public async Task Inactive_forms_are_left_out_only_with_the_active_flag()
     {
         answers["forms/local-data"] = "[{\"id\":\"F1\",\"isActive\":true},{\"id\":\"F2\",\"isActive\":false}]";
+        var forms = new ClientForm(client, state);
 
-        var forms = await new ClientForm(client, state).GetAllAsync(false);
+        Assert.Equal(["F1"], (await forms.GetAllAsync(true)).Select(x => x.Id));
+        Assert.Equal(["F1", "F2"], (await forms.GetAllAsync(false)).Select(x => x.Id));
+    }
 
-        Assert.Equal(["F1"], forms.Select(x => x.Id));
+    [Fact]
+    public async Task A_successful_write_replaces_the_cached_classes_forms_subjects_and_teachers()
+    {
+        var teacherState = new State { Teacher = new Teacher { Id = "T1" }, Classes = [new() { Id = "C9" }], Forms = [new() { Id = "F9" }],
+            Subjects = [new() { Id = "X9" }], Teachers = [new() { Id = "T9" }] };
+        var api = new Client(new HttpClient(handler), teacherState);
+        const string done = "{\"isSuccess\":true,\"model\":{}}";
+        answers["classes/put"] = answers["forms"] = answers["subjects"] = answers["teachers/delete/T9"] = done;
+        answers["classes/local-data?teacherId=T1&isAdmin=False"] = "[{\"id\":\"C1\"}]";
+        answers["forms/local-data"] = "[{\"id\":\"F1\"}]";
+        answers["subjects/local-data"] = "[{\"id\":\"X1\"}]";
+        answers["teachers"] = "[{\"id\":\"T1\"}]";
+
+        await new ClientClass(api, teacherState).EditAsync(new());
+        await new ClientForm(api, teacherState).AddAsync(new());
+        await new ClientSubject(teacherState, api).AddAsync(new());
+        await new ClientTeacher(api, new LocalDb<TeacherDto>(api, new FakeStorage(), teacherState), teacherState).DeleteAsync("T9");
+
+        Assert.Equal(["C1", "F1", "X1", "T1"], new[] { teacherState.Classes.Single().Id, teacherState.Forms.Single().Id, teacherState.Subjects.Single().Id, teacherState.Teachers.Single().Id });
+    }
+
+    [Fact]
+    public async Task The_forms_of_another_teacher_are_fetched_not_taken_from_the_cache()
+    {
+        answers["forms/teacher-streams?teacherId=T1"] = "[{\"id\":\"F1\"}]";
+        answers["forms/teacher-streams?teacherId=T2"] = "[{\"id\":\"F2\"}]";
+        var forms = new ClientForm(client, state);
+
+        Assert.Equal(["F1"], (await forms.GetLocalFormsAsync("T1")).Select(x => x.Id));
+        Assert.Equal(["F2"], (await forms.GetLocalFormsAsync("T2")).Select(x => x.Id));
+        Assert.Equal(["F1"], (await forms.GetLocalFormsAsync("T1")).Select(x => x.Id));
+    }
+
+    [Fact]
+    public async Task Log_in_sends_the_password_in_the_body_of_a_POST_not_in_the_address()
+    {
+        answers["students/authenticate"] = answers["teachers/authenticate"] = answers["borrowers/authenticate"] = "true";
+
+        Assert.True(await new ClientStudent(client, new LocalDb<StudentDto>(client, new FakeStorage(), state), state, new ClientClass(client, state)).AuthenticateAsync("S1", "pass word1"));
+        Assert.True(await new ClientTeacher(client, new LocalDb<TeacherDto>(client, new FakeStorage(), state), state).AuthenticateAsync("T1", "pass word1"));
+        Assert.True(await new ClientBorrower(client).AuthenticateAsync("B1", "pass word1"));
+
+        Assert.All(handler.Sent, x => Assert.Equal((HttpMethod.Post, ""), (x.Request.Method, x.Request.RequestUri!.Query)));
+        Assert.Equal("{\"id\":\"T1\",\"password\":\"pass word1\"}", handler.Sent[1].Body);
+    }
+
+    [Fact]
+    public async Task Failed_calls_give_failed_results_and_leave_the_caches_to_be_fetched_again()
+    {
+        var down = new Client(new HttpClient(new FakeHandler(_ => (HttpStatusCode.BadGateway, "<html>down</html>"))), state);
+        state.Assignments = [new AssignmentDto { Id = 9 }];
+
+        Assert.False((await new ClientAssignment(down, state).UpdateAsync(new())).IsSuccess);
+        Assert.False((await new ClientAdminComment(down, state).AddAsync(new()))!.IsSuccess);
+        Assert.Equal([9L], state.Assignments.Select(x => x.Id));
+
+        Assert.Null(await new ClientAdminComment(down, state).GetExamCommentsAsync("F1", 2));
+        answers["adminexamcomments?formId=F1&examId=2"] = "[{\"reportCard\":{\"exam\":{\"id\":2},\"student\":{\"form\":{\"id\":\"F1\"}}}}]";
+        Assert.Single((await new ClientAdminComment(client, state).GetExamCommentsAsync("F1", 2))!);
     }
 
     [Fact]

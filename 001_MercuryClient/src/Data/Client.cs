@@ -21,7 +21,8 @@ public class Client
 
     /// <summary>
     /// Sends a POST even though the name says put. On any exception, including a non-JSON body, the
-    /// result is default(T), so callers cannot tell a failure from an empty reply.
+    /// message goes to the console and the result is default(T), so callers cannot tell a failure
+    /// from an empty reply.
     /// </summary>
     public async Task<T?> GetAsPutAsync<T>(string path, object? model = null)
     {
@@ -55,7 +56,7 @@ public class Client
         }
         catch (Exception ex)
         {
-            ex.ToString();
+            Console.WriteLine(ex.Message);
             return default(T);
         }
     }
@@ -65,10 +66,11 @@ public class Client
     /// </summary>
     public Task<OperationResult?> PutAsync(string path, object model)
     {
-        return this.GetAsPutAsync<OperationResult>(path, model);
+        return this.PostAsync(path, model);
     }
     /// <summary>
-    /// Returns null on a network or parse failure and only writes the message to the console.
+    /// On a network or parse failure, writes the message to the console and returns a failed result
+    /// that carries it.
     /// </summary>
     public async Task<OperationResult?> PostAsync(string path, object? model = null)
     {
@@ -90,7 +92,7 @@ public class Client
         catch (Exception ex)
         {
             Console.WriteLine(ex.Message);
-            return null;
+            return new OperationResult { IsSuccess = false, Message = ex.Message };
         }
     }
     

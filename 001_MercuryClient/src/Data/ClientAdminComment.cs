@@ -21,8 +21,7 @@ public class ClientAdminComment : IAdminComment
     public async Task<OperationResult?> AddAsync(AdminCommentPost note)
     {
         var op = await __client.PostAsync(url, note);
-        // A null result from a network failure would throw here, because op is dereferenced
-        // without a null check.
+        // A network failure gives a failed result, not null, so op can be read here.
         if (op.IsSuccess)
         {
             var exComment = _state.AdminComments?.Where(x => x.ReportCard.Student.Id == note.StudentId).FirstOrDefault();
@@ -95,9 +94,12 @@ public class ClientAdminComment : IAdminComment
         {
 
             var recent = await __client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}?formId={formId}&examId={examId}");
-            // A failed fetch gives null to AddRange, which throws.
-            _state.AdminComments = new List<AdminCommentDto>();
-            _state.AdminComments.AddRange(recent);
+            // A failed fetch gives null, which leaves the cache unset, so the next read fetches again.
+            if (recent != null)
+            {
+                _state.AdminComments = new List<AdminCommentDto>();
+                _state.AdminComments.AddRange(recent);
+            }
             
         }
 

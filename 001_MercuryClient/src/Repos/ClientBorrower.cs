@@ -20,7 +20,7 @@ namespace MercuryClient.Repos
 
         public async Task<bool> AuthenticateAsync(string id, string password)
         {
-            return await data.GetAsync<bool>($"{URL}/authenticate?id={Uri.EscapeDataString(id)}&password={Uri.EscapeDataString(password)}");
+            return await data.GetAsPutAsync<bool>($"{URL}/authenticate", new { id, password });
         }
 
         public async Task<OperationResult> DeleteAsync(string id)

@@ -25,6 +25,8 @@ namespace MercuryClient.Repos
 
             if (added.IsSuccess && added.Model != null)
             {
+                state.Classes = null;
+
                 state.Classes = await GetAllAsync();
             }
 
@@ -37,6 +39,8 @@ namespace MercuryClient.Repos
 
             if (deleted.IsSuccess)
             {
+                state.Classes = null;
+
                 state.Classes = await GetAllAsync();
             }
 
@@ -49,6 +53,8 @@ namespace MercuryClient.Repos
 
             if (added.IsSuccess && added.Model != null)
             {
+                state.Classes = null;
+
                 state.Classes = await GetAllAsync();
             }
 

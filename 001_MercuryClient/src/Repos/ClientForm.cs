@@ -8,7 +8,7 @@ using MercuryClient.Data;
 namespace MercuryClient.Repos;
 
 /// <summary>
-/// Reads the form list from State.Forms when it is set. Only EditAsync writes to that cache.
+/// Reads the form list from State.Forms when it is set. Each successful write reloads that cache.
 /// </summary>
 public class ClientForm : IForm
 {
@@ -47,8 +47,8 @@ public class ClientForm : IForm
     public async Task<IEnumerable<FormResult>> GetAllAsync(bool activeOnly)
     {
         var forms = _state.Forms ?? await GetAllAsync();
-        // Always filters to active forms, whatever value activeOnly has.
-        return forms?.Where(x => x.IsActive) ?? Array.Empty<FormResult>();
+        // With activeOnly false, inactive forms are listed too.
+        return forms?.Where(x => !activeOnly || x.IsActive) ?? Array.Empty<FormResult>();
     }
 
     public async Task<OperationResult> AddAsync(FormPost item)
@@ -57,7 +57,7 @@ public class ClientForm : IForm
         if (added.IsSuccess && added.Model is not null)
         {
             // to trigger loading of forms
-            var forms = _state.Forms ?? await GetLocalFormsAsync();
+            _state.Forms = await GetLocalFormsAsync();
         }
 
         return added;
@@ -69,7 +69,7 @@ public class ClientForm : IForm
         if (deleted.IsSuccess)
         {
             // to trigger loading of forms
-            var forms = _state.Forms ?? await GetLocalFormsAsync();
+            _state.Forms = await GetLocalFormsAsync();
         }
 
         return deleted;
@@ -81,7 +81,7 @@ public class ClientForm : IForm
         if (added.IsSuccess && added.Model is not null)
         {
             // to trigger the loading of forms
-            _state.Forms = await GetAllAsync();
+            _state.Forms = await GetLocalFormsAsync();
         }
 
         return added;
@@ -100,8 +100,12 @@ public class ClientForm : IForm
 
     public async Task<IEnumerable<Form>> GetLocalFormsAsync(string teacherId)
     {
-        if (_state.TeacherForms == null)
+        // The cache holds one teacher's forms; another teacher's id fetches them again.
+        if (_state.TeacherForms == null || _state.TeacherFormsTeacherId != teacherId)
+        {
             _state.TeacherForms = await _client.GetAsync<IEnumerable<Form>>($"forms/teacher-streams?teacherId={teacherId}");
+            _state.TeacherFormsTeacherId = teacherId;
+        }
         return _state.TeacherForms;
     }
 }

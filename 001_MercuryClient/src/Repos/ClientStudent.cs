@@ -107,7 +107,7 @@ public class ClientStudent : IStudent
 
 	public async Task<IEnumerable<StudentDto>?> SearchAsync(string search)
 	{
-		return await apiClient.GetAsync<IEnumerable<StudentDto>>("students/search?search=" + search);
+		return await apiClient.GetAsync<IEnumerable<StudentDto>>("students/search?search=" + Uri.EscapeDataString(search));
 	}
 
 	public async Task<IEnumerable<Enrollment>?> GetEnrollmentAsync()
@@ -165,7 +165,7 @@ public class ClientStudent : IStudent
 
 	public async Task<bool> AuthenticateAsync(string id, string password)
 	{
-		return await apiClient.GetAsync<bool>($"{url}/authenticate?id={id}&password={Uri.EscapeDataString(password ?? string.Empty)}");
+		return await apiClient.GetAsPutAsync<bool>($"{url}/authenticate", new { id, password });
 	}
 
 	public async Task<StudentPost?> GetLeanBySurnameAsync(string surname)

@@ -24,6 +24,8 @@ public class ClientSubject : ISubject
 
 		if (added.IsSuccess)
 		{
+			state.Subjects = null;
+
 			state.Subjects = await GetAllAsync();
 		}
 
@@ -36,6 +38,8 @@ public class ClientSubject : ISubject
 
 		if (edited.IsSuccess)
 		{
+			state.Subjects = null;
+
 			state.Subjects = await GetAllAsync();
 		}
 

@@ -23,7 +23,7 @@ public class ClientTeacher : ITeacher
 
 	public async Task<bool> AuthenticateAsync(string id, string password)
 	{
-		return await apiClient.GetAsync<bool>($"{url}/authenticate?id={id}&password={Uri.EscapeDataString(password ?? string.Empty)}");
+		return await apiClient.GetAsPutAsync<bool>($"{url}/authenticate", new { id, password });
 	}
 
 	public async Task<Teacher?> GetTeacherAsync(string id)
@@ -91,9 +91,18 @@ public class ClientTeacher : ITeacher
 		return added;
 	}
 
-	public Task<OperationResult> DeleteAsync(string id)
+	public async Task<OperationResult> DeleteAsync(string id)
 	{
-		return apiClient.PostAsync("teachers/delete/" + id);
+		OperationResult deleted = await apiClient.PostAsync("teachers/delete/" + id);
+
+		if (deleted.IsSuccess)
+		{
+			state.Teachers = null;
+
+			state.Teachers = await GetAllAsync();
+		}
+
+		return deleted;
 	}
 
 	public async Task<IEnumerable<TeacherDto>> GetAllAsync()

@@ -29,12 +29,12 @@ namespace MercuryClient.Repos
         }
 
         /// <summary>
-        /// The list argument is never sent, so the server builds this markup from its own loads and
-        /// not from the list the caller passes in.
+        /// The loads go in the request body, so the server builds this markup from the list the
+        /// caller passes in.
         /// </summary>
         public async Task<string> GetClassLoadsHtmlAsync(IEnumerable<Load> list)
         {
-            return await _client.GetAsync<string>($"{url}/class-loads-html");
+            return await _client.GetAsPutAsync<string>($"{url}/class-loads-html", list);
         }
 
         /// <summary>

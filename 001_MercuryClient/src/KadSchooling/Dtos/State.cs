@@ -34,6 +34,7 @@ public class State
     public IEnumerable<Exam>? Exams { get; set; }
     public IEnumerable<FormResult>? Forms { get; set; }
     public IEnumerable<Form>? TeacherForms { get; set; }
+    public string? TeacherFormsTeacherId { get; set; }
     public IEnumerable<NewsDto>? News { get; set; }
     public IEnumerable<StudentDto>? Students { get; set; }
     public IEnumerable<Subject>? Subjects { get; set; }
