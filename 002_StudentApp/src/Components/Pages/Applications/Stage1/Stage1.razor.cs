@@ -6,7 +6,7 @@ using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 
-namespace StudentApp.Components.Pages.Applications.Stage1;
+namespace StudentApp.Components.Pages.Applications.Stages;
 
 public partial class Stage1
 {
@@ -71,9 +71,12 @@ public partial class Stage1
             await ClientApplication.Upsert(new() { [Account.Id] = Dto });
         }
 
-        // This notice does not stop the page from loading.
+        // This notice does not stop the page from loading; the details go into a new parent.
         if(Parent == null)
+        {
             await State.ShowInput("Attention", "You do not have parent information submitted yet. Please fill in the details before proceeding.");
+            Parent = new();
+        }
 
         Countries = [.. State.Countries];
 
@@ -95,8 +98,8 @@ public partial class Stage1
     }
 
     /// <summary>
-    /// Parent must be non-null. This also runs on an invalid submit, so the link is in place while
-    /// the form is corrected.
+    /// Parent is never null once the page has loaded. This also runs on an invalid submit, so the
+    /// link is in place while the form is corrected.
     /// </summary>
     protected async Task SetParent()
     {

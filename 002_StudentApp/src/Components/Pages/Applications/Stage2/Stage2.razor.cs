@@ -6,7 +6,7 @@ using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 
-namespace StudentApp.Components.Pages.Applications.Stage2;
+namespace StudentApp.Components.Pages.Applications.Stages;
 
 public partial class Stage2
 {
@@ -63,8 +63,10 @@ public partial class Stage2
             }
         }
 
-        // Re-read because ClearState above may have removed the stored application.
-        Dto = await State.GetState<ApplicationDto>();
+        // Re-read because ClearState above may have removed the stored application; then, as on
+        // a restart, a new application and student are filled in.
+        Dto = await State.GetState<ApplicationDto>() ?? new() { AccountId = Account.Id };
+        Student ??= new();
         Regions = [.. State.Regions];
     }
 

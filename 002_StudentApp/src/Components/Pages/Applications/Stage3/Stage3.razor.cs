@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using System.Net.Http.Json;
 
-namespace StudentApp.Components.Pages.Applications.Stage3;
+namespace StudentApp.Components.Pages.Applications.Stages;
 
 public partial class Stage3
 {
@@ -126,8 +126,13 @@ public partial class Stage3
         Account = await State.GetAccount();
         Dto = await State.GetState<ApplicationDto>();
         Parent = await State.GetState<ParentDto>();
+        // Without a stored application, or a fee from stage two, the defaults are not written, so
+        // the redirect to stage two below still fires.
+        if (Dto == null)
+            return;
         Dto.IntakeId = (await ClientClass.FindIntake()).Id;
-        LoadListValues();
+        if (Dto.YearlyFee != 0)
+            LoadListValues();
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
