@@ -1,5 +1,6 @@
 // Stand-in for the school's API server (which can't be had): answers what MercuryClient sends, from an in-memory store.
 using System.Net;
+using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using static SchoolApi.Store;
@@ -72,14 +73,14 @@ public static class ApiServer
             return Result(true, "The authorisation code has been sent.");
         });
 
-        // The page tells the student the new password is the student id in lower case.
+        // A new random password, given back as the result's model for the page to show.
         api.MapGet("students/pwd-reset", (string? studentId, string? authCode) =>
         {
             if (store.Find("students", studentId) is not { } s || !codes.TryGetValue(studentId!, out var code) || code != authCode?.Trim())
                 return Result(false, "The authorisation code is not valid.");
             codes.Remove(studentId!);
-            s["password"] = studentId!.ToLowerInvariant();
-            return Result(true, "The password has been reset.");
+            s["password"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(5)).ToLowerInvariant();
+            return Result(true, "The password has been reset.", s["password"]!.DeepClone());
         });
 
         api.MapPost("students/put", async (HttpRequest request) =>

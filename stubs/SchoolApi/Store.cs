@@ -82,7 +82,7 @@ public sealed partial class Store
 
     public static string Now() => DateTime.Now.ToString("s");
 
-    /// <summary>Adds what the client's result types show: the form of a student, the subject and teacher of a class, ...</summary>
+    /// <summary>Adds what the client's result types show: the form of a student (without the password), the subject and teacher of a class, ...</summary>
     public JsonObject View(string res, JsonObject item)
     {
         var v = (JsonObject)item.DeepClone();
@@ -90,6 +90,7 @@ public sealed partial class Store
         {
             case "students":
                 v["form"] = Find("forms", Str(v["formId"]))?.DeepClone() ?? new JsonObject();
+                v.Remove("password");
                 break;
             case "classes":
                 v["form"] = Find("forms", Str(v["formId"]))?.DeepClone();

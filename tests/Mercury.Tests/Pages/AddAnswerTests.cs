@@ -24,6 +24,19 @@ public class AddAnswerTests : PageTest
     }
 
     [Fact]
+    public async Task Another_assignment_with_no_answer_shows_the_upload_form()
+    {
+        await SignInAsync("S1001");
+        var page = Render<AddAnswer>(p => p.Add(x => x.ID, 3));
+        page.WaitForAssertion(() => Assert.Equal("climate-graphs.txt", page.Find("strong").TextContent));
+
+        page.Render(p => p.Add(x => x.ID, 4));
+
+        page.WaitForElement("#file");
+        Assert.DoesNotContain("climate-graphs.txt", page.Markup);
+    }
+
+    [Fact]
     public async Task The_overdue_assignment_is_red_and_shows_the_answer_given()
     {
         await SignInAsync("S1001");

@@ -44,6 +44,17 @@ public class ApplicationTests : PageTest
     }
 
     [Fact]
+    public void Results_over_10_MB_are_not_read()
+    {
+        var stage2 = Render<Stage2>();
+
+        stage2.FindComponents<InputFile>()[0].UploadFiles(InputFileContent.CreateFromBinary(new byte[10 * 1024 * 1024 + 1], "results.pdf"));
+
+        stage2.WaitForAssertion(() => Assert.Contains("The file is too large: files of up to 10 MB can be uploaded.", stage2.Markup));
+        Assert.Null(State.Application.Results);
+    }
+
+    [Fact]
     public void A_phone_without_a_country_code_shows_the_message()
     {
         var stage1 = Render<Stage1>();

@@ -16,4 +16,15 @@ public class ClassMarksTests : PageTest
         Assert.Equal(["Graphs homework", "Quadratic equations test", "Algebra exercise"], page.FindAll(".table-striped td:nth-child(2)").Select(x => x.TextContent));
         Assert.Equal("0,15 10,28 20,100", page.Find("polyline").GetAttribute("points"));
     }
+
+    [Fact]
+    public async Task With_the_school_out_of_reach_the_page_says_there_is_no_work()
+    {
+        await SignInAsync("S1001");
+        State.BaseUrl = "http://127.0.0.1:1"; // nothing listens there
+
+        var page = Render<ClassMarks>(p => p.Add(x => x.Class, "4A-MATH"));
+
+        page.WaitForAssertion(() => Assert.Equal("There are no work to show.", page.Find(".alert-secondary").TextContent));
+    }
 }

@@ -32,4 +32,13 @@ public class ExamsTests : PageTest
         Assert.Contains("150.00", page.Markup);
         Assert.DoesNotContain("Keep it up.", page.Markup);
     }
+
+    [Fact]
+    public async Task A_student_with_no_account_sees_the_report_card()
+    {
+        await SignInAsync("S1004");
+        var page = Render<Exams>(p => p.Add(x => x.ExamId, 2));
+
+        page.WaitForAssertion(() => Assert.Contains("A model student.", page.Markup));
+    }
 }

@@ -35,6 +35,17 @@ public class IndexTests : PageTest
     }
 
     [Fact]
+    public async Task With_the_school_out_of_reach_the_dashboard_still_finishes_loading()
+    {
+        await SignInAsync("S1001");
+        State.BaseUrl = "http://127.0.0.1:1"; // nothing listens there
+
+        var page = Render<Index>();
+
+        page.WaitForAssertion(() => Assert.Equal("?", page.Find("a[href='/accounts'] span.text-warning").TextContent));
+    }
+
+    [Fact]
     public async Task A_student_without_a_valid_phone_and_email_is_asked_to_add_them()
     {
         await SignInAsync("S1002");

@@ -50,4 +50,15 @@ public class LogInTests : PageTest
         Assert.Equal("S1001", nextStart.State.Id);
         Assert.EndsWith("/", nextStart.Navigated);
     }
+
+    [Fact]
+    public void A_device_that_will_not_keep_the_student_shows_the_message_and_gives_the_form_back()
+    {
+        JSInterop.SetupVoid("localStorage.setItem", _ => true).SetException(new Microsoft.JSInterop.JSException("QuotaExceededError: the quota has been exceeded."));
+
+        var page = LogInAs("S1001", "tariro1", remember: true);
+
+        page.WaitForAssertion(() => Assert.Contains("Log in failed: QuotaExceededError", page.Find("p.text-danger").TextContent));
+        Assert.NotNull(page.Find("input[type=submit]"));
+    }
 }

@@ -1,4 +1,5 @@
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using MercuryClient.Repos;
 using Microsoft.Extensions.DependencyInjection;
 using StudentApp.Components.Pages;
@@ -40,5 +41,17 @@ public class MyProfileTests : PageTest
         var page = await SaveAsync("0771 999");
 
         page.WaitForAssertion(() => Assert.Contains("The phone provided is invalid. The phone should start with country code", page.Markup));
+    }
+
+    [Fact]
+    public async Task A_picture_over_10_MB_is_not_read()
+    {
+        await SignInAsync("S1001");
+        var page = Render<MyProfile>();
+        page.WaitForAssertion(() => Assert.Contains("Form 4A", page.Markup));
+
+        page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[10 * 1024 * 1024 + 1], "big.jpg"));
+
+        page.WaitForAssertion(() => Assert.Contains("exceeds the maximum of 10485760 bytes", page.Find("p.text-danger").TextContent));
     }
 }

@@ -19,4 +19,19 @@ public class StatementTests : PageTest
         page.Find("button").Click();
         page.WaitForAssertion(() => Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(page.FindComponent<EmbedMedia>().Instance.Data!)));
     }
+
+    [Fact]
+    public async Task A_failed_pdf_request_gives_the_button_back()
+    {
+        await SignInAsync("S1001");
+        State.Balance = 150;
+        var page = Render<Statement>();
+        page.WaitForAssertion(() => Assert.Equal(4, page.FindAll("tbody tr").Count));
+
+        State.BaseUrl = "http://127.0.0.1:1"; // nothing listens there
+        page.Find("button").Click();
+
+        page.WaitForAssertion(() => Assert.False(page.FindComponent<Busy>().Instance.Visible));
+        Assert.Contains("Get PDF", page.Find("button").TextContent);
+    }
 }

@@ -114,6 +114,7 @@ public class StudentDto
 {
     public string Id { get; set; } = string.Empty;
     public string? FullName { get; set; }
+    public string? Surname { get; set; }
     public string? FormId { get; set; }
     public bool IsActive { get; set; }
     public string? Password { get; set; }

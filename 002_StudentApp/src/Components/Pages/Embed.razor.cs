@@ -24,15 +24,18 @@ namespace StudentApp.Components.Pages
             builder.AddMarkupContent(0, "<hr class=\"m-0\">");
             builder.OpenElement(1, "div");
             builder.AddAttribute(2, "style", "text-align: center;");
-            builder.OpenElement(3, "button");
-            builder.AddAttribute(4, "type", "button");
-            builder.AddAttribute(5, "style", "font-size: 24pt;");
-            builder.AddAttribute(6, "class", "m-0 btn btn-link text-decoration-none");
-            // The callback is bound to this component, so after Download finishes Blazor
-            // re-renders it and the updated msg and css become visible.
-            builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Download));
-            builder.AddMarkupContent(8, "<span class=\"fi-download\"></span>");
-            builder.CloseElement();
+            if (ShowDownloadButton)
+            {
+                builder.OpenElement(3, "button");
+                builder.AddAttribute(4, "type", "button");
+                builder.AddAttribute(5, "style", "font-size: 24pt;");
+                builder.AddAttribute(6, "class", "m-0 btn btn-link text-decoration-none");
+                // The callback is bound to this component, so after Download finishes Blazor
+                // re-renders it and the updated msg and css become visible.
+                builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Download));
+                builder.AddMarkupContent(8, "<span class=\"fi-download\"></span>");
+                builder.CloseElement();
+            }
             builder.OpenElement(9, "p");
             builder.AddAttribute(10, "class", css);
             builder.AddContent(11, msg);

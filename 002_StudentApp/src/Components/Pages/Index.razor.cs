@@ -1,4 +1,4 @@
-using System.Text.Json;
+using System.Globalization;
 using KadComponents.Components;
 using KadSchooling.Dtos;
 using KadSchooling.Models;
@@ -523,11 +523,11 @@ public class Index : ComponentBase
       if (!string.IsNullOrEmpty(State.Student.AccountNumber))
       {
          var result = await acc.GetBalanceAsync(State.Student.AccountNumber);
-         if (result.IsSuccess && (object)result.Model != null)
+         // A failed request gives no result. The model is read as an object and its string form is
+         // parsed as a number; a non-numeric payload leaves the balance unknown.
+         if (result?.IsSuccess == true && (object)result.Model != null
+            && double.TryParse(((object)result.Model).ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double balance))
          {
-            // The model is read as an object and its string form is parsed as a JSON number. A
-            // non-numeric payload makes `Deserialize` throw here.
-            double balance = JsonSerializer.Deserialize<double>(((object)result.Model).ToString());
             // `??=` only stores the fetched balance when none is cached. `RefreshLinks` clears
             // `State.Balance` first so a refresh replaces it. On first load, an existing cached
             // value wins.

@@ -131,26 +131,39 @@ namespace StudentApp.Components.Pages
             busy = true;
             StateHasChanged();
 
-            // Authenticate the student login credentials
-            var logIn = await std.AuthenticateAsync(student.Id, student.Password);
-            if (logIn)
+            try
             {
-                // Get the student and their form
-                var user = await std.GetStudentAsync(student.Id);
-                if (user is not null)
+                // Authenticate the student login credentials
+                var logIn = await std.AuthenticateAsync(student.Id, student.Password);
+                if (logIn)
                 {
-                    await GetForm (user);                    
-                    // Save the student's information as the global state.
-                    State.Student = user;
-                    // Save the student's information locally if 'remember' is ticked.
-                    if (remember) { await std.LogInAsync(); }
+                    // Get the student and their form
+                    var user = await std.GetStudentAsync(student.Id);
+                    if (user is not null)
+                    {
+                        await GetForm (user);                    
+                        // Save the student's information as the global state.
+                        State.Student = user;
+                        // Save the student's information locally if 'remember' is ticked.
+                        if (remember) { await std.LogInAsync(); }
+                        busy = false;
+                        Navigate();
+                    }
+                    else
+                    {
+                        // Without the student the dashboard would send the user straight back here.
+                        msg = "Log in failed. Please try again.";
+                    }
                 }
-                busy = false;
-                Navigate();
+                else
+                {
+                    msg = "Log in failed. Check your credentials and try again.";
+                }
             }
-            else
+            catch (Exception ex)
             {
-                msg = "Log in failed. Check your credentials and try again.";
+                // For example the device's storage refusing to keep the student for 'remember'.
+                msg = $"Log in failed: {ex.Message}";
             }
             busy = false;
             StateHasChanged();

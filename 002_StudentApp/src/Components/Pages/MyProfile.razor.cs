@@ -110,14 +110,14 @@ namespace StudentApp.Components.Pages
 
             AddInputField(builder, 9, "form-floating col-md-6", "text", "natId", "National Identification", false,
                 teacher.NatId, value => teacher.NatId = value, "natId", "National Identification");
-            AddInputField(builder, 10, "form-floating col-md-6", "tel", "phone", "National Identification", false,
+            AddInputField(builder, 10, "form-floating col-md-6", "tel", "phone", "Phone", false,
                 teacher.Phone, value => teacher.Phone = value, "phone", "Phone");
-            AddInputField(builder, 11, "form-floating col-md-6", "email", "email", "National Identification", false,
+            AddInputField(builder, 11, "form-floating col-md-6", "email", "email", "Email", false,
                 teacher.Email, value => teacher.Email = value, "email", "Email");
             AddInputField(builder, 12, "form-floating col-md-5", "password", "pwd", "Password", true,
-                newPwd, value => newPwd = value, "id", "Password");
+                newPwd, value => newPwd = value, "pwd", "Password");
             AddInputField(builder, 13, "form-floating col-md-5", "password", "cpwd", "Current Password", true,
-                currentPwd, value => currentPwd = value, "id", "Current Password");
+                currentPwd, value => currentPwd = value, "cpwd", "Current Password");
 
             builder.OpenElement(14, "div");
             builder.AddAttribute(15, "class", "col-md-2 text-end");
@@ -213,7 +213,7 @@ namespace StudentApp.Components.Pages
             try
             {
                 file = e.File;
-                using var memoryStream = file.OpenReadStream(file.Size);
+                using var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
                 byte[] buffers = new byte[file.Size];
                 await memoryStream.ReadExactlyAsync(buffers);
 
@@ -225,14 +225,17 @@ namespace StudentApp.Components.Pages
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                // For example a file over Validation.MaxFileSize.
+                msg = ex.Message;
+                cssClass = "text-danger";
             }
 
             StateHasChanged();
         }
         private async void Edit()
         {
-            if (currentPwd == teacher.Password)
+            // The server checks the current password; the page is not given the stored one.
+            if (await tr.AuthenticateAsync(State.Id, currentPwd))
             {
                 try
                 {
@@ -269,6 +272,8 @@ namespace StudentApp.Components.Pages
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    msg = "The account failed to edit.";
+                    cssClass = "text-info";
                 }
             }
             else

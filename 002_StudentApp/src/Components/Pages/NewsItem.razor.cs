@@ -153,6 +153,8 @@ namespace StudentApp.Components.Pages
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                // Shows the no-data view, not an empty bulletin.
+                item = null;
             }
             loading = false;
         }

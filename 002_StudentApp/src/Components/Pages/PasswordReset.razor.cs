@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using KadComponents.Components;
+using KadSchooling.Dtos;
 using KadSchooling.Models;
 using KadSchooling.Models.Enums;
 using KadSchooling.PostDtos;
@@ -19,7 +20,7 @@ namespace StudentApp.Components.Pages
 
         StudentPost student = new StudentPost();
         string studentId = string.Empty;
-        StudentPost? searched;
+        StudentDto? searched;
         AuthType authType;
         string authCode;
         bool sent;
@@ -88,6 +89,22 @@ namespace StudentApp.Components.Pages
                     content.AddMarkupContent(42, "<label b-qm4asujymo>Surname</label>");
                     content.CloseElement();
 
+                    // National identification entry: it tells apart students who share a surname
+                    content.OpenElement(74, "div");
+                    content.AddAttribute(75, "class", "form-floating");
+                    content.AddAttribute(76, "b-qm4asujymo");
+                    content.OpenComponent<InputText>(77);
+                    content.AddComponentParameter(78, "placeholder", "Enter your national identification");
+                    content.AddComponentParameter(79, "class", "form-control");
+                    content.AddComponentParameter(80, "required", true);
+                    content.AddComponentParameter(81, "Value", student.NatId);
+                    content.AddComponentParameter(82, "ValueChanged", EventCallback.Factory.Create<string>(this, value => student.NatId = value));
+                    content.AddComponentParameter(83, "ValueExpression", (Expression<Func<string>>)(() => student.NatId));
+                    content.CloseComponent();
+                    content.AddMarkupContent(84, "\r\n                ");
+                    content.AddMarkupContent(85, "<label b-qm4asujymo>National Identification</label>");
+                    content.CloseElement();
+
                     // Authentication type selection
                     content.OpenElement(43, "div");
                     content.AddAttribute(44, "class", "form-floating");
@@ -142,10 +159,10 @@ namespace StudentApp.Components.Pages
 
         private async Task Search()
         {
-            StudentPost? child = null;
-            if (!string.IsNullOrEmpty(student.Surname))
+            StudentDto? child = null;
+            if (!string.IsNullOrEmpty(student.NatId))
             {
-                child = await std.GetLeanBySurnameAsync(student.Surname);
+                child = await std.GetStudentByNatId(student.NatId);
             }
             if (child != null)
             {
@@ -184,14 +201,15 @@ namespace StudentApp.Components.Pages
             {
                 var result = await std.ResetPasswordAsync(studentId, authCode);
 
-                if (result.IsSuccess)
+                // A failed request gives no result.
+                if (result?.IsSuccess == true)
                 {
-                    msg = $"Your student ID is {studentId} and your password has been set to {studentId.ToLower()}.";
+                    msg = $"Your student ID is {studentId} and your password has been set to {result.Model}.";
                     css = "alert-success";
                 }
                 else
                 {
-                    msg = result.Message;
+                    msg = result?.Message ?? "The password could not be reset. Please try again.";
                     css = "alert-danger";
                 }
             }
@@ -212,7 +230,7 @@ namespace StudentApp.Components.Pages
             if (_validated)
             {
                 var result = await std.SendAuthCodeAsync(studentId, authType);
-                if (result.IsSuccess)
+                if (result?.IsSuccess == true)
                 {
                     tip = authType == AuthType.SMS ? "An SMS has been sent to your phone number with the authentication code. " : "An email has been sent to your email address with the authentication code.";
                     tip += " Enter the authentication code below and click on 'Submit'.";
@@ -220,12 +238,12 @@ namespace StudentApp.Components.Pages
                 }
                 else
                 {
-                    tip = result.Message;
+                    tip = result?.Message ?? "The authorisation code could not be sent. Please try again.";
                 }
             }
             else
             {
-                msg = "No student with the given surname was found.";
+                msg = "No student with the given surname and national identification was found.";
                 css = "alert-danger";
             }
         }
@@ -233,7 +251,7 @@ namespace StudentApp.Components.Pages
         private async Task<bool> PassedValidation()
         {
             await Search();
-            return searched?.Surname.Trim().ToLower() == student.Surname.Trim().ToLower();
+            return searched?.Surname?.Trim().ToLower() == student.Surname.Trim().ToLower();
         }
     }
 }

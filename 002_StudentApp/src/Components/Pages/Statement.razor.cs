@@ -14,13 +14,14 @@ public partial class Statement : ComponentBase
     [Inject] private ClientAccount acc { get; set; }
 
     private bool busy;
+    private bool loaded;
     private byte[] data;
     private string nome;
     private IEnumerable<StatementEntry> entries;
 
     /// <summary>
-    /// The markup only renders when both a balance and a list of entries exist; otherwise the error
-    /// alert shows instead.
+    /// The markup only renders when both a balance and a list of entries exist; otherwise, once the
+    /// entries have been asked for, the error alert shows instead.
     /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -169,7 +170,7 @@ public partial class Statement : ComponentBase
             builder.AddMarkupContent(87, "<tfoot><tr><td colspan=\"7\"><details><summary><span class=\"oi oi-info\"></span> Warning</summary>\r\n                        <div class=\"alert alert-warning\"><p>\r\n                                The balance and statement entries may not correspond with the records as per the accounts\r\n                                at the school. If that's the case, the records reported by the school accounts override\r\n                                whatever you're seeing here.\r\n                            </p>\r\n                            <p>\r\n                                The reason for the discrepancy is a lag in the automatic uploading of the transactions\r\n                                captured at school.\r\n                            </p></div></details></td></tr></tfoot>");
             builder.CloseElement();
         }
-        else
+        else if (loaded)
         {
             builder.AddMarkupContent(88, "<div class=\"alert alert-danger\"><h4><span class=\"oi oi-info\"></span> Error</h4>\r\n        <p>Sorry, but you cannot view your statement right now because an error occurred.</p></div>");
         }
@@ -196,11 +197,12 @@ public partial class Statement : ComponentBase
                 entries = response;
             }
         }
+        loaded = true;
     }
 
     /// <summary>
-    /// An async void handler: the Blazor event callback cannot await it, and an exception thrown
-    /// here is not returned to the caller.
+    /// An async void handler: the Blazor event callback cannot await it, so a failed or malformed
+    /// reply is dealt with here.
     /// </summary>
     private async void GetPdf()
     {
@@ -217,9 +219,10 @@ public partial class Statement : ComponentBase
         {
             var stream = await acc.GetStatementPdfAsync(State.Student.AccountNumber);
 
-            // The service returns the PDF as a Base64 string; FromBase64String throws a
-            // FormatException on malformed input, which would skip the busy reset below.
-            data = Convert.FromBase64String(stream);
+            // The service returns the PDF as a Base64 string; a failed request gives null and a
+            // malformed reply is not Base64, and either leaves the Get PDF button to try again.
+            try { data = Convert.FromBase64String(stream!); }
+            catch (Exception ex) when (ex is ArgumentNullException or FormatException) { }
 
         }
 

@@ -3,7 +3,7 @@ using KadSchooling.Dtos;
 using KadSchooling.Models;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
-using System.Text.Json;
+using System.Globalization;
 
 namespace StudentApp.Components.Pages
 {
@@ -28,10 +28,12 @@ namespace StudentApp.Components.Pages
 
         protected override async Task OnParametersSetAsync()
         {
-            var x = await acc.GetBalanceAsync(State.Student?.AccountNumber);
-            if (x.IsSuccess && x.Model is not null)
+            // A student with no account has no balance to ask for. As on the dashboard: a failed
+            // request gives no result, and a non-numeric payload is not taken.
+            var x = State.Student?.AccountNumber is { } account ? await acc.GetBalanceAsync(account) : null;
+            if (x?.IsSuccess == true && x.Model is not null
+                && double.TryParse(x.Model.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
             {
-                var y = JsonSerializer.Deserialize<double>(x.Model.ToString()!);
                 State.Balance ??= y;
                 this.bal = State.Balance ?? 0;
             }

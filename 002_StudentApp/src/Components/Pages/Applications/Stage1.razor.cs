@@ -23,9 +23,10 @@ namespace StudentApp.Components.Pages.Applications
         async void GetPhoto(InputFileChangeEventArgs e)
         {
             var file = e.File;
-            // Passing the file's own size as the read limit lifts the default 500 KB cap, so any
-            // upload size is accepted and read fully into memory.
-            using var memoryStream = file.OpenReadStream(file.Size);
+            // Files up to Validation.MaxFileSize, above the default 500 KB cap, are read fully into
+            // memory; a larger one is not read.
+            if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; StateHasChanged(); return; }
+            using var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
             var buffers = new byte[memoryStream.Length];
             await memoryStream.ReadExactlyAsync(buffers);
             // An empty file leaves any earlier photo in place.

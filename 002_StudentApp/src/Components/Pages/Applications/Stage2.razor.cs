@@ -2,6 +2,7 @@ namespace StudentApp.Components.Pages.Applications;
 
 using KadSchooling.Dtos;
 using KadSchooling.PostDtos;
+using KadSchooling.Models;
 using KadSchooling.Models.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -33,9 +34,10 @@ public partial class Stage2 : ComponentBase
     private async void GetResults(InputFileChangeEventArgs e)
     {
         IBrowserFile file = e.File;
-        // Passing the file's own size as the read limit keeps the default size cap from rejecting
-        // larger uploads.
-        Stream stream = file.OpenReadStream(file.Size);
+        // Validation.MaxFileSize as the read limit keeps the default size cap from rejecting
+        // uploads up to that size; a larger one is not read.
+        if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; StateHasChanged(); return; }
+        Stream stream = file.OpenReadStream(Validation.MaxFileSize);
 
         try
         {
@@ -69,7 +71,8 @@ public partial class Stage2 : ComponentBase
     private async void GetTransfer(InputFileChangeEventArgs e)
     {
         IBrowserFile file = e.File;
-        Stream stream = file.OpenReadStream(file.Size);
+        if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; StateHasChanged(); return; }
+        Stream stream = file.OpenReadStream(Validation.MaxFileSize);
 
         try
         {

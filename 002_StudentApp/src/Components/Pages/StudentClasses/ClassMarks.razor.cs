@@ -141,10 +141,10 @@ namespace StudentApp.Components.Pages.StudentClasses
                         }
                         else
                         {
-                            // Only two blank cells are written here against three in the marked
-                            // branch, so an unmarked row has one fewer cell than the header.
+                            // Three blank cells, as in the marked branch, so an unmarked row has as
+                            // many cells as the header.
                             content.AddMarkupContent(61, "<td>&nbsp;</td>\r\n                                    ");
-                            content.AddMarkupContent(62, "<td>&nbsp;</td>");
+                            content.AddMarkupContent(62, "<td>&nbsp;</td><td>&nbsp;</td>");
                         }
                         content.CloseElement();
                     }
@@ -205,11 +205,12 @@ namespace StudentApp.Components.Pages.StudentClasses
             // the student id.
             IEnumerable<MarkPost> markPosts = ordered?.Select(x => (MarkPost)x) ?? [];
 
+            // A failed request gives no statistic, and an empty one is shown.
             statistic = await mark.GetStatistic(new StatisticPost()
             {
                 Marks = markPosts,
                 StudentId = State.Id
-            });
+            }) ?? new();
             // The statistic receives the newest-first list for its own display, not the
             // oldest-first list that was posted.
             statistic.MarkDtos = marks;

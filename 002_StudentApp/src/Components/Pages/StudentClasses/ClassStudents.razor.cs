@@ -92,8 +92,8 @@ namespace StudentApp.Components.Pages.StudentClasses
 
         protected override async Task OnParametersSetAsync()
         {
-            // Any failure is swallowed, leaving whatever klass and students held before, so a
-            // failed first load shows the NoData message.
+            // Any failure is swallowed and clears klass and students, so a failed load shows the
+            // NoData message, not the previous class.
             try
             {
                 klass = await subject.GetClassAsync(ID);
@@ -108,7 +108,7 @@ namespace StudentApp.Components.Pages.StudentClasses
                     students = std;
                 }
             }
-            catch { }
+            catch { klass = new(); students = null; }
         }
     }
 }

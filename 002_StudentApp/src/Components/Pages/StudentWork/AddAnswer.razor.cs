@@ -221,19 +221,23 @@ public class AddAnswer : ComponentBase
     {
         var data = await ans.GetAnswerAsync(State.Id, ID);
 
-        // A null result leaves addedAnswer as it was, so a caller that needs it cleared must set
-        // it to null first.
+        // A null result clears addedAnswer, so the answer of another assignment is not kept.
         if (data != null){
 			addedAnswer = (AnswerPost)data;
-        }		
+        }
+        else
+        {
+            addedAnswer = null;
+        }
     }
 
 	public async void GetFile(InputFileChangeEventArgs e)
     {
         var file = e.File;
-        // The read limit is set to the file's own size, because the stream's default limit would
-        // throw for larger files.
-        var memoryStream = file.OpenReadStream(file.Size);
+        // The read limit is Validation.MaxFileSize, because the stream's default limit would throw
+        // for larger files; a file over it is not read.
+        if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; cssClass = "text-danger"; StateHasChanged(); return; }
+        var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
         try
         {
             var buffers = new byte[memoryStream.Length];
@@ -305,8 +309,7 @@ public class AddAnswer : ComponentBase
             var del = await ans.DeleteAsync(addedAnswer.Id);
             if (del.IsSuccess)
             {
-				// Cleared before reloading, because GetAnswer keeps the old value when nothing is
-				// returned. Clearing it brings back the upload form.
+				// Cleared before reloading; clearing it brings back the upload form.
 				addedAnswer = null;
                 await GetAnswer();
                 StateHasChanged();
