@@ -51,7 +51,8 @@ public class PasswordResetTests : PageTest
 
         AskForCode("Moyo", "63-1005005-E-12").WaitForElement("input[placeholder='Authorisation Code']");
 
-        Assert.Matches(@"^Authorisation code for S1005 by Email: \d+\s*$", output.ToString());
+        Assert.Matches(@"code for S1005 by Email: \d+", output.ToString());
+        Assert.DoesNotContain("code for S1001", output.ToString());
     });
 
     [Fact]
