@@ -45,8 +45,8 @@ public class Client
                 {
                     // The body is expected to be a base64 string, possibly JSON-quoted, so quotes
                     // and surrounding whitespace are stripped before decoding.
-                    var path2 = await response.Content.ReadAsStringAsync();
-                    return (T)(object)Convert.FromBase64String(path2.Replace("\"", "").Trim());
+                    var body = await response.Content.ReadAsStringAsync();
+                    return (T)(object)Convert.FromBase64String(body.Replace("\"", "").Trim());
                 }
                 return
                     await response.Content.ReadFromJsonAsync<T>();
@@ -121,8 +121,8 @@ public class Client
                 var response = await _client.PostAsJsonAsync(path, model);
                 if (response != null)
                 {
-                    var path2 = await response.Content.ReadAsStringAsync();
-                    return (T)(object)Convert.FromBase64String(path2.Replace("\"", "").Trim());
+                    var body = await response.Content.ReadAsStringAsync();
+                    return (T)(object)Convert.FromBase64String(body.Replace("\"", "").Trim());
                 }
             }
             return

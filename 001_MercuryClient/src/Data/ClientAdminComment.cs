@@ -10,17 +10,17 @@ namespace MercuryClient.Data;
 /// </summary>
 public class ClientAdminComment : IAdminComment
 {
-    Client __client;
+    Client _client;
     KadSchooling.Dtos.State _state;
     const string url = "adminexamcomments";
-    public ClientAdminComment(Client getter, KadSchooling.Dtos.State State)
+    public ClientAdminComment(Client client, KadSchooling.Dtos.State State)
     {
-        __client = getter;
+        _client = client;
         _state = State;
     }
     public async Task<OperationResult?> AddAsync(AdminCommentPost note)
     {
-        var op = await __client.PostAsync(url, note);
+        var op = await _client.PostAsync(url, note);
         // A network failure gives a failed result, not null, so op can be read here.
         if (op.IsSuccess)
         {
@@ -36,7 +36,7 @@ public class ClientAdminComment : IAdminComment
     }
     public async Task<OperationResult?> DeleteAsync(long id)
     {
-        var op = await __client.PostAsync($"{url}/{id}", null);
+        var op = await _client.PostAsync($"{url}/{id}", null);
         if (op.IsSuccess)
         {
             var exComment = _state.AdminComments?.Where(x=>x.AdminComment?.Id == id).FirstOrDefault();
@@ -51,7 +51,7 @@ public class ClientAdminComment : IAdminComment
     }
     public async Task<OperationResult?> EditAsync(AdminCommentPost note)
     {
-        var op = await __client.PutAsync("adminexamcomments/put", note);
+        var op = await _client.PutAsync("adminexamcomments/put", note);
         if (op.IsSuccess && _state.AdminComments != null)
         {
             var exComment = _state.AdminComments?.Where(x => x.AdminComment?.Id == note.Id).FirstOrDefault();
@@ -72,7 +72,7 @@ public class ClientAdminComment : IAdminComment
         }
         if(res == null)
         {
-            res = await __client.GetAsync<AdminCommentDto>($"{url}/{id}");
+            res = await _client.GetAsync<AdminCommentDto>($"{url}/{id}");
         }
         return res;
     }
@@ -93,7 +93,7 @@ public class ClientAdminComment : IAdminComment
         if (_state.AdminComments == null)
         {
 
-            var recent = await __client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}?formId={formId}&examId={examId}");
+            var recent = await _client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}?formId={formId}&examId={examId}");
             // A failed fetch gives null, which leaves the cache unset, so the next read fetches again.
             if (recent != null)
             {
@@ -108,28 +108,28 @@ public class ClientAdminComment : IAdminComment
 
     public async Task<IEnumerable<AdminCommentDto>?> GetClassTeacherRemarks(long examId, string formId)
     {
-        return await __client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}/admin-class-teacher-remarks?examId={examId}&formId={formId}");
+        return await _client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}/admin-class-teacher-remarks?examId={examId}&formId={formId}");
     }
 
     public async Task<IEnumerable<AdminCommentDto>?> GetAdminRemarks(long examId,string formId)
     {
-        return await __client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}/admin-remarks?examId={examId}&formId={formId}");
+        return await _client.GetAsync<IEnumerable<AdminCommentDto>>($"{url}/admin-remarks?examId={examId}&formId={formId}");
     }
 
     public async Task<IEnumerable<TeacherSubjectCheck>?> GetSubjectComments(long examId, string teacherId)
     {
 
-        return await __client.GetAsync<IEnumerable<TeacherSubjectCheck>>($"{url}/admin-subject-comments?examId={examId}&teacherId={teacherId}");
+        return await _client.GetAsync<IEnumerable<TeacherSubjectCheck>>($"{url}/admin-subject-comments?examId={examId}&teacherId={teacherId}");
     }
 
     public async Task<OperationResult?> SaveBatchAsync(IEnumerable<AdminCommentPost> comments)
     {
-        return await __client.PostAsync("adminexamcomments/save-batch", comments);
+        return await _client.PostAsync("adminexamcomments/save-batch", comments);
     }
 
     public async Task<AdminCommentDto?> GetStudentCommentsAsync(string studentId, long examId)
     {
-        return await __client.GetAsync<AdminCommentDto>($"{url}/student-comment?" +
+        return await _client.GetAsync<AdminCommentDto>($"{url}/student-comment?" +
             $"studentId={studentId}&examId={examId}");
     }
 }

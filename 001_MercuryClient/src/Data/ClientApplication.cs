@@ -11,20 +11,20 @@ namespace MercuryClient.Data;
 public class ClientApplication : IEnrollment
 {
     const string url = "enrollment";// should be controller name
-    Client __client;
+    Client _client;
     public ClientApplication(Client client)
     {
-        __client = client;
+        _client = client;
     }
 
     public async Task<OperationResult?> AddAsync(EnrollmentApplicationPost application)
     {
-        return await __client.PostAsync(url, application);
+        return await _client.PostAsync(url, application);
     }
 
     public async Task<IEnumerable<ApplicationDto>?> GetAllAsync()
     {
-        return await __client.GetAsync<IEnumerable<ApplicationDto>>(url);
+        return await _client.GetAsync<IEnumerable<ApplicationDto>>(url);
     }
 
     /// <summary>
@@ -32,17 +32,17 @@ public class ClientApplication : IEnrollment
     /// </summary>
     public async Task<IEnumerable<ApplicationDto>?> GetAllAsync(StatusOfApplication status)
     {
-        return await __client.GetAsync<IEnumerable<ApplicationDto>>($"{url}/applications-by-status?status={status}");
+        return await _client.GetAsync<IEnumerable<ApplicationDto>>($"{url}/applications-by-status?status={status}");
     }
 
     public async Task<EnrollmentApplication?> GetApplicationAsync(long id)
     {
-        return await __client.GetAsync<EnrollmentApplication>($"{url}/{id}");
+        return await _client.GetAsync<EnrollmentApplication>($"{url}/{id}");
     }
 
     public async Task<OperationResult?> ProcessAsync(EnrollmentApplicationPost application)
     {
         // This goes to a dedicated "put" route, sent as a POST.
-        return await __client.PutAsync("enrollment/put", application);
+        return await _client.PutAsync("enrollment/put", application);
     }
 }

@@ -14,23 +14,23 @@ public class DataOperations<T>
     /// </summary>
     public static IEnumerable<T> Add(T item, IEnumerable<T> currentItems)
     {
-        List<T>? newSubjs = new List<T>();
+        List<T>? newItems = new List<T>();
         if (currentItems != null)
         {
-            newSubjs = currentItems.ToList();
-            newSubjs.Add(item);
+            newItems = currentItems.ToList();
+            newItems.Add(item);
         }
-        return newSubjs;
+        return newItems;
     }
 
 
     public static IEnumerable<T> Edit(T item, IEnumerable<T> currentItems)
     {
-        var newSubjs = new List<T>();
+        var newItems = new List<T>();
         if (currentItems != null)
         {
-            newSubjs = currentItems.ToList();
-            var currentItem = Find(item, newSubjs);
+            newItems = currentItems.ToList();
+            var currentItem = Find(item, newItems);
             if(currentItem != null)
             {
                 // The JSON round trip stores a detached copy, so later changes to the caller's
@@ -38,30 +38,30 @@ public class DataOperations<T>
                 var clonedObj = JsonSerializer.Deserialize<T>(JsonSerializer.Serialize(item));
                 if (clonedObj != null)
                 {
-                    newSubjs.Remove(currentItem);
-                    newSubjs.Add(clonedObj);
+                    newItems.Remove(currentItem);
+                    newItems.Add(clonedObj);
                 }
             }
 
         }
-        return newSubjs;
+        return newItems;
     }
     /// <summary>
     /// Only the first item whose Id matches is removed. Duplicates stay.
     /// </summary>
     public static IEnumerable<T> Delete(Object id, IEnumerable<T> currentItems)
     {
-        IEnumerable<T> newSubjs = new List<T>();
+        var newItems = new List<T>();
         if (currentItems != null)
         {
-            newSubjs = currentItems.ToList();
+            newItems = currentItems.ToList();
             var item = Find(id, currentItems);
             if (item != null)
             {
-                (newSubjs as List<T>)?.Remove(item);
+                newItems.Remove(item);
             }
         }
-        return newSubjs;
+        return newItems;
     }
 
 

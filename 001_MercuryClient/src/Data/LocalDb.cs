@@ -11,7 +11,7 @@ namespace MercuryClient.Data;
 //This class will save the data to local browser storage
 public class LocalDb<T>
 {
-    Client __client;
+    Client _client;
 
     IJSRuntime _js;
     KadSchooling.Dtos.State _state;
@@ -19,9 +19,9 @@ public class LocalDb<T>
     /// Caches one list per type in browser localStorage. On a cache miss it fills the cache from
     /// the server.
     /// </summary>
-    public LocalDb(Client getter, IJSRuntime js, KadSchooling.Dtos.State State)
+    public LocalDb(Client client, IJSRuntime js, KadSchooling.Dtos.State State)
     {
-        __client = getter;
+        _client = client;
         _js = js;
         _state = State;
 
@@ -42,9 +42,9 @@ public class LocalDb<T>
         var current = await GetAllAsync();
         if (current != null)
         {
-            var newSubjs = current.ToList();
-            newSubjs.Add(item);
-            var json = JsonSerializer.Serialize(newSubjs);
+            var newItems = current.ToList();
+            newItems.Add(item);
+            var json = JsonSerializer.Serialize(newItems);
             var name = GetName();
             await _js.InvokeVoidAsync("localStorage.setItem", name, json);
         }
@@ -117,13 +117,12 @@ public class LocalDb<T>
         if (localData != null && localData != "null")
         {
 
-            var subjects = JsonSerializer.Deserialize<IEnumerable<T>>(localData);
-            return subjects;
+            return JsonSerializer.Deserialize<IEnumerable<T>>(localData);
         }
         var path = GetUrl();
         // An unknown type maps to an empty path, which requests the bare "/api/" root. A failed
         // fetch returns null, gets stored as "null", and is retried next time.
-        var recent = await __client.GetAsync<IEnumerable<T>>(path ?? "");
+        var recent = await _client.GetAsync<IEnumerable<T>>(path ?? "");
         await SaveAllAsync(recent);
         return recent;
     }
@@ -172,8 +171,8 @@ public class LocalDb<T>
             var item = DataOperations<T>.Find(id, items);
             if (item != null)
             {
-                var newSubjs = DataOperations<T>.Delete(id, items);
-                var json = JsonSerializer.Serialize(newSubjs);
+                var newItems = DataOperations<T>.Delete(id, items);
+                var json = JsonSerializer.Serialize(newItems);
                 var name = GetName();
                 await _js.InvokeVoidAsync("localStorage.setItem", name, json);
             }
@@ -184,8 +183,8 @@ public class LocalDb<T>
         var items = await GetAllAsync();
         if(items != null)
         {
-            var newSubjs = DataOperations<T>.Edit(item, items);
-            var json = JsonSerializer.Serialize(newSubjs);
+            var newItems = DataOperations<T>.Edit(item, items);
+            var json = JsonSerializer.Serialize(newItems);
             var name = GetName();
             await _js.InvokeVoidAsync("localStorage.setItem", name, json);
         }
@@ -207,8 +206,7 @@ public class LocalDb<T>
         var jsonItem = await _js.InvokeAsync<string>("localStorage.getItem", name);
         if (jsonItem != null && jsonItem != "null")
         {
-            var type = JsonSerializer.Deserialize<T>(jsonItem);
-            return type;
+            return JsonSerializer.Deserialize<T>(jsonItem);
         }
         return default;
     }
