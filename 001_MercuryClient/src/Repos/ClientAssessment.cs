@@ -28,14 +28,14 @@ namespace MercuryClient.Repos
             return await data.GetAsync<KadSchooling.Dtos.AssessmentDto>($"{URL}/{id}");
         }
 
-        public async Task<OperationResult> AddAsync(KadSchooling.PostDtos.TeacherAssessmentPost profile)
+        public async Task<OperationResult> AddAsync(KadSchooling.PostDtos.TeacherAssessmentPost assessment)
         {
-            return await data.PostAsync(URL, profile);
+            return await data.PostAsync(URL, assessment);
         }
 
-        public async Task<OperationResult> EditAsync(KadSchooling.PostDtos.TeacherAssessmentPost profile)
+        public async Task<OperationResult> EditAsync(KadSchooling.PostDtos.TeacherAssessmentPost assessment)
         {
-            return await data.PutAsync(URL, profile);
+            return await data.PutAsync(URL, assessment);
         }
 
         public async Task<OperationResult> DeleteAsync(long id)

@@ -13,9 +13,9 @@ namespace MercuryClient.Repos
             data = client;
         }
 
-        public async Task<OperationResult> AddAsync(Author authorDto)
+        public async Task<OperationResult> AddAsync(Author author)
         {
-            return await data.PostAsync(URL, authorDto);
+            return await data.PostAsync(URL, author);
         }
 
         public async Task<OperationResult> DeleteAsync(int id)
@@ -23,9 +23,9 @@ namespace MercuryClient.Repos
             return await data.DeleteAsync($"{URL}/{id}");
         }
 
-        public async Task<OperationResult> EditAsync(Author authorDto)
+        public async Task<OperationResult> EditAsync(Author author)
         {
-            return await data.PutAsync(URL, authorDto);
+            return await data.PutAsync(URL, author);
         }
 
         public async Task<Author> GetAuthorAsync(int id)

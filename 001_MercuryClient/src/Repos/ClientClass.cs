@@ -49,16 +49,16 @@ namespace MercuryClient.Repos
 
         public async Task<OperationResult> EditAsync(ClassPost post)
         {
-            var added = await data.PutAsync($"classes/put", post);
+            var edited = await data.PutAsync($"classes/put", post);
 
-            if (added.IsSuccess && added.Model != null)
+            if (edited.IsSuccess && edited.Model != null)
             {
                 state.Classes = null;
 
                 state.Classes = await GetAllAsync();
             }
 
-            return added;
+            return edited;
         }
 
         public async Task<IEnumerable<ClassResult>> GetAllAsync()

@@ -40,9 +40,9 @@ namespace MercuryClient.Repos
             return data.GetAsync<ConsultationCountResult>($"{url}/{id}");
         }
 
-        public async Task<OperationResult> AddBulkAsync(IEnumerable<ConsultationCountPost> postNotes)
+        public async Task<OperationResult> AddBulkAsync(IEnumerable<ConsultationCountPost> counts)
         {
-            return await data.PutAsync("consultationcounts/bulk", postNotes);
+            return await data.PutAsync("consultationcounts/bulk", counts);
         }
 
         public async Task<ConsultationCountResult?> GetCountAsync(string studentId, string classId, long examId)

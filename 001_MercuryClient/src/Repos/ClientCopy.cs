@@ -15,9 +15,9 @@ namespace MercuryClient.Repos
             data = client;
         }
 
-        public async Task<OperationResult> AddAsync(CopyPost pub)
+        public async Task<OperationResult> AddAsync(CopyPost copy)
         {
-            return await data.PostAsync(URL, pub);
+            return await data.PostAsync(URL, copy);
         }
 
         public async Task<OperationResult> DeleteAsync(string id)
@@ -25,9 +25,9 @@ namespace MercuryClient.Repos
             return await data.DeleteAsync($"copies/{id}");
         }
 
-        public async Task<OperationResult> EditAsync(CopyPost pub)
+        public async Task<OperationResult> EditAsync(CopyPost copy)
         {
-            return await data.PutAsync(URL, pub);
+            return await data.PutAsync(URL, copy);
         }
 
         public async Task<IEnumerable<CopyResult>> GetBorrowerCopiesAsync(

@@ -38,9 +38,9 @@ public class ClientExam : IExam
 
     public async Task<IEnumerable<Exam>> GetWipExamsAsync()
     {
-        var covers = await GetExamsAsync();
+        var exams = await GetExamsAsync();
         // A null IsWip counts as not in progress. A null list gives an empty sequence.
-        return covers?.Where(x => x.IsWip.HasValue && x.IsWip.Value) ?? Array.Empty<Exam>();
+        return exams?.Where(x => x.IsWip.HasValue && x.IsWip.Value) ?? Array.Empty<Exam>();
     }
 
     public async Task<OperationResult> AddAsync(Exam exam)
@@ -58,15 +58,15 @@ public class ClientExam : IExam
 
     public async Task<OperationResult> EditAsync(Exam exam)
     {
-        var added = await _client.PutAsync("exams/put", exam);
-        if (added.IsSuccess && added.Model is not null)
+        var edited = await _client.PutAsync("exams/put", exam);
+        if (edited.IsSuccess && edited.Model is not null)
         {
             // to trigger the loading of the exams
             _state.Exams = null;
             _state.Exams = await GetExamsAsync();
         }
 
-        return added;
+        return edited;
     }
 
     public async Task<OperationResult> DeleteAsync(long id)

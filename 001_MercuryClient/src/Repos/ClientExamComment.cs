@@ -19,9 +19,9 @@ public class ClientExamComment : IExamComment
         _client = client;
     }
 
-    public async Task<OperationResult> AddAsync(ExamCommentPost note)
+    public async Task<OperationResult> AddAsync(ExamCommentPost comment)
     {
-        return await _client.PostAsync(url, note);
+        return await _client.PostAsync(url, comment);
     }
 
     public async Task<OperationResult> DeleteAsync(long id)
@@ -30,9 +30,9 @@ public class ClientExamComment : IExamComment
         return await _client.PostAsync($"{url}/{id}", null);
     }
 
-    public async Task<OperationResult> EditAsync(ExamCommentPost note)
+    public async Task<OperationResult> EditAsync(ExamCommentPost comment)
     {
-        return await _client.PutAsync("examcomments/put", note);
+        return await _client.PutAsync("examcomments/put", comment);
     }
 
     public async Task<ExamCommentResult> GetExamCommentAsync(long id)
@@ -45,9 +45,9 @@ public class ClientExamComment : IExamComment
         return await _client.GetAsync<IEnumerable<ExamCommentResult>>($"{url}?formId={formId}&examId={examId}");
     }
 
-    public async Task<OperationResult> AddBulkAsync(IEnumerable<ExamCommentPost> postNotes)
+    public async Task<OperationResult> AddBulkAsync(IEnumerable<ExamCommentPost> comments)
     {
         // The bulk add goes as a PUT to its own endpoint, not as a POST to the collection.
-        return await _client.PutAsync("examcomments/bulk", postNotes);
+        return await _client.PutAsync("examcomments/bulk", comments);
     }
 }

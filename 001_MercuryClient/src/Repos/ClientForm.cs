@@ -77,14 +77,14 @@ public class ClientForm : IForm
 
     public async Task<OperationResult> EditAsync(FormPost item)
     {
-        var added = await _client.PutAsync("forms/put", item);
-        if (added.IsSuccess && added.Model is not null)
+        var edited = await _client.PutAsync("forms/put", item);
+        if (edited.IsSuccess && edited.Model is not null)
         {
             // to trigger the loading of forms
             _state.Forms = await GetLocalFormsAsync();
         }
 
-        return added;
+        return edited;
     }
 
     public async Task<FormResult> GetFormAsync(string id)

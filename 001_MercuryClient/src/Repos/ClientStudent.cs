@@ -17,12 +17,12 @@ public class ClientStudent : IStudent
 
 	private const string url = "students";
 
-	public ClientStudent(Data.Client client, Data.LocalDb<StudentDto> data, State state, ClientClass klass)
+	public ClientStudent(Data.Client client, Data.LocalDb<StudentDto> localDb, State state, ClientClass classRepo)
 	{
 		apiClient = client;
-		localDb = data;
+		this.localDb = localDb;
 		this.state = state;
-		classRepo = klass;
+		this.classRepo = classRepo;
 	}
 
 	public async Task<Student?> GetStudentAsync(string id)
@@ -32,9 +32,7 @@ public class ClientStudent : IStudent
 
 	public async Task<IEnumerable<StudentDto>> GetStudentsByClassAsync(string classId)
 	{
-		ClassResult? classResult = await classRepo.GetClassAsync(classId);
-
-		ClassResult? classroom = classResult;
+		ClassResult? classroom = await classRepo.GetClassAsync(classId);
 
 
 		return (await GetAllAsync())?
@@ -74,16 +72,16 @@ public class ClientStudent : IStudent
 
 	public async Task<OperationResult> EditAsync(StudentPost post)
 	{
-		OperationResult added = await apiClient.PutAsync("students/put", post);
+		OperationResult edited = await apiClient.PutAsync("students/put", post);
 
-		if (added.IsSuccess)
+		if (edited.IsSuccess)
 		{
 			state.Students = null;
 
 			state.Students = await GetAllAsync();
 		}
 
-		return added;
+		return edited;
 	}
 
 	public async Task<OperationResult> DeleteAsync(string id)

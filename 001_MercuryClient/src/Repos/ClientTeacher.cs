@@ -14,10 +14,10 @@ public class ClientTeacher : ITeacher
 	private const string url = "teachers";
 
 
-	public ClientTeacher(Data.Client client, Data.LocalDb<TeacherDto> data, State State)
+	public ClientTeacher(Data.Client client, Data.LocalDb<TeacherDto> localDb, State State)
 	{
 		apiClient = client;
-		localDb = data;
+		this.localDb = localDb;
 		state = State;
 	}
 

@@ -37,11 +37,10 @@ namespace MercuryClient.Repos
         /// </summary>
         public async Task<IEnumerable<BookTransactionResult>> GetTransactionsAsync(DateTime opening, DateTime closing)
         {
-            var r = await _client.GetAsync<IEnumerable<BookTransactionResult>>
+            return await _client.GetAsync<IEnumerable<BookTransactionResult>>
                 ($"{URL}/dated?" +
                 $"opening={Client.GetJsonDate(opening)}&" +
                 $"closing={Client.GetJsonDate(closing)}");
-            return r;
         }
 
         public async Task<IEnumerable<BookTransactionResult>> GetTransactionsByCopyAsync(string copyId)
@@ -57,11 +56,10 @@ namespace MercuryClient.Repos
         public async Task<IEnumerable<BookTransactionResult>> GetTransactionsByCopyAsync
             (string copyId, DateTime opening, DateTime closing)
         {
-            var r = await _client.GetAsync<IEnumerable<BookTransactionResult>>
+            return await _client.GetAsync<IEnumerable<BookTransactionResult>>
                 ($"{URL}/dated-by-copy?copyId={copyId}&" +
                 $"opening={Client.GetJsonDate(opening)}&" +
                 $"closing={Client.GetJsonDate(closing)}");
-            return r;
         }
 
         public async Task<IEnumerable<BookTransactionResult>> GetTransactionsByBorrowerAsync(string borrowerId)
@@ -73,11 +71,10 @@ namespace MercuryClient.Repos
         public async Task<IEnumerable<BookTransactionResult>> GetTransactionsByBorrowerAsync
             (string borrowerId, DateTime opening, DateTime closing)
         {
-            var r = await _client.GetAsync<IEnumerable<BookTransactionResult>>
+            return await _client.GetAsync<IEnumerable<BookTransactionResult>>
                 ($"{URL}/dated-by-borrower?borrowerId={borrowerId}&" +
                 $"opening={Client.GetJsonDate(opening)}&" +
                 $"closing={Client.GetJsonDate(closing)}");
-            return r;
         }
 
         /// <summary>
