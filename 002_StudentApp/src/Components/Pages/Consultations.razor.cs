@@ -20,7 +20,7 @@ namespace StudentApp.Components.Pages
         [Inject]
         State State { get; set; } = null!;
         [Inject]
-        ClientConsultation conso { get; set; } = null!;
+        ClientConsultation consultationClient { get; set; } = null!;
         IEnumerable<ConsultationResult>? entries;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -84,7 +84,7 @@ namespace StudentApp.Components.Pages
         {
             if (!string.IsNullOrEmpty(State.Id))
             {
-                entries = (await conso.GetConsultationsAsync(State.Id, ClassId))?.OrderByDescending(x => x.AnswerTime);
+                entries = (await consultationClient.GetConsultationsAsync(State.Id, ClassId))?.OrderByDescending(x => x.AnswerTime);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace StudentApp.Components.Pages
         public long ExamId {  get; set; }
         private long examId;
         [Inject] private State State { get; set; } = null!;
-        [Inject] private ClientExam xam {  get; set; } =null!;
+        [Inject] private ClientExam examClient {  get; set; } =null!;
         private IEnumerable<Exam>? exams;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -97,7 +97,7 @@ namespace StudentApp.Components.Pages
             }
             // Exams are loaded for the signed-in student held in State, not for the exam in the
             // route.
-            exams = await xam.GetExamsAsync(State.Id);
+            exams = await examClient.GetExamsAsync(State.Id);
             if(exams != null)
             {
                 // Newest closing date first, so the most recent exams appear right below the

@@ -26,14 +26,14 @@ public class Index : ComponentBase
    const string ActionStyle = "color:#a3a32e; cursor: pointer;";
 
    [Inject] private State State { get; set; }
-   [Inject] private ClientAccount acc { get; set; }
-   [Inject] private ClientStudent std { get; set; }
-   [Inject] private ClientExam xam { get; set; }
-   [Inject] private ClientClass klass { get; set; }
-   [Inject] private ClientNews newz { get; set; }
-   [Inject] private ClientConsultation conso { get; set; }
-   [Inject] private MercuryClient.Data.ClientAssignment ass { get; set; }
-   [Inject] private NavigationManager mgr { get; set; }
+   [Inject] private ClientAccount accountClient { get; set; }
+   [Inject] private ClientStudent studentClient { get; set; }
+   [Inject] private ClientExam examClient { get; set; }
+   [Inject] private ClientClass classClient { get; set; }
+   [Inject] private ClientNews newsClient { get; set; }
+   [Inject] private ClientConsultation consultationClient { get; set; }
+   [Inject] private MercuryClient.Data.ClientAssignment assignmentClient { get; set; }
+   [Inject] private NavigationManager nav { get; set; }
 
 
    IEnumerable<AssignmentDto> assignments;
@@ -481,7 +481,7 @@ public class Index : ComponentBase
       // written as an else.
       if (!State.IsUserLoggedIn)
       {
-         mgr.NavigateTo("/login", forceLoad: false, replace: false);
+         nav.NavigateTo("/login", forceLoad: false, replace: false);
       }
 
       if (State.IsUserLoggedIn)
@@ -509,20 +509,20 @@ public class Index : ComponentBase
 
    async Task GetLinkData()
    {
-      exams = await xam.GetExamsAsync(State.Id);
+      exams = await examClient.GetExamsAsync(State.Id);
       if (exams != null)
       {
          // This ordering is lazy, so it runs again each time `Any()` and `foreach` enumerate it.
          // For nullable dates, null sorts lowest, so exams with no closing date come last.
          exams = exams.OrderByDescending(x => x.ClosingDate);
       }
-      classes = await klass.GetClassesByStudentAsync(State.Id);
+      classes = await classClient.GetClassesByStudentAsync(State.Id);
       // The links flag is cleared before the balance request. Nothing re-renders until the caller
       // calls `StateHasChanged`, so the balance still appears together with the links.
       linkBusy = false;
       if (!string.IsNullOrEmpty(State.Student.AccountNumber))
       {
-         var result = await acc.GetBalanceAsync(State.Student.AccountNumber);
+         var result = await accountClient.GetBalanceAsync(State.Student.AccountNumber);
          // A failed request gives no result. The model is read as an object and its string form is
          // parsed as a number; a non-numeric payload leaves the balance unknown.
          if (result?.IsSuccess == true && (object)result.Model != null
@@ -538,7 +538,7 @@ public class Index : ComponentBase
    }
    async Task GetDashData()
    {
-      consultations = await conso.GetConsultationsAsync(State.Id);
+      consultations = await consultationClient.GetConsultationsAsync(State.Id);
       if (consultations != null)
       {
          // `ToList` materialises the sorted result once, so the render's `Any`, `Count` and
@@ -546,8 +546,8 @@ public class Index : ComponentBase
          consultations = consultations.OrderByDescending(x => x.AnswerTime).ToList();
       }
 
-      news = await newz.GetTopFourAsync();
-      assignments = await ass.GetDueAsync(null);
+      news = await newsClient.GetTopFourAsync();
+      assignments = await assignmentClient.GetDueAsync(null);
       dashBusy = false;
    }
 
@@ -579,7 +579,7 @@ public class Index : ComponentBase
       State.Consultations = null;
 
       // Student data is refreshed before the dashboard lists are fetched.
-      await this.std.RefreshDataAsync();
+      await this.studentClient.RefreshDataAsync();
       await GetDashData();
 
       dashBusy = false;
@@ -593,7 +593,7 @@ public class Index : ComponentBase
       State.Exams = null;
       State.Consultations = null;
       State.Student = null;
-      await std.LogOutAsync();
+      await studentClient.LogOutAsync();
 
    }
 }

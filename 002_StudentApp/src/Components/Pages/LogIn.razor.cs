@@ -22,9 +22,9 @@ namespace StudentApp.Components.Pages
         string msg = string.Empty;
 
         [Inject] State State { get; set; }
-        [Inject] NavigationManager mgr { get; set; }
-        [Inject] ClientForm fm { get; set; }
-        [Inject] ClientStudent std { get; set; }
+        [Inject] NavigationManager nav { get; set; }
+        [Inject] ClientForm formClient { get; set; }
+        [Inject] ClientStudent studentClient { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -134,18 +134,18 @@ namespace StudentApp.Components.Pages
             try
             {
                 // Authenticate the student login credentials
-                var logIn = await std.AuthenticateAsync(student.Id, student.Password);
+                var logIn = await studentClient.AuthenticateAsync(student.Id, student.Password);
                 if (logIn)
                 {
                     // Get the student and their form
-                    var user = await std.GetStudentAsync(student.Id);
+                    var user = await studentClient.GetStudentAsync(student.Id);
                     if (user is not null)
                     {
                         await GetForm (user);                    
                         // Save the student's information as the global state.
                         State.Student = user;
                         // Save the student's information locally if 'remember' is ticked.
-                        if (remember) { await std.LogInAsync(); }
+                        if (remember) { await studentClient.LogInAsync(); }
                         busy = false;
                         Navigate();
                     }
@@ -171,7 +171,7 @@ namespace StudentApp.Components.Pages
 
         private async Task GetForm (Student user)
         {
-            var form = await fm.GetFormAsync(user.FormId);
+            var form = await formClient.GetFormAsync(user.FormId);
             if(form is not null)
                 State.Form = (Form)form;
             
@@ -181,7 +181,7 @@ namespace StudentApp.Components.Pages
         {
             if (firstRender)
             {
-                var user = await std.GetLocalAsync();
+                var user = await studentClient.GetLocalAsync();
                 if(user is not null)
                 {
                     await GetForm(user);
@@ -192,6 +192,6 @@ namespace StudentApp.Components.Pages
             }
         }
 
-        private void Navigate() => mgr.NavigateTo("/", false, false);
+        private void Navigate() => nav.NavigateTo("/", false, false);
     }
 }

@@ -17,7 +17,7 @@ namespace StudentApp.Components.Pages
         [Inject]
         State State { get; set; } = null!;
         [Inject]
-        ClientMeeting meeting { get; set; } = null!;
+        ClientMeeting meetingClient { get; set; } = null!;
         IEnumerable<MeetingResult>? entries;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -140,11 +140,11 @@ namespace StudentApp.Components.Pages
         {
             if (!string.IsNullOrEmpty(ClassId))
             {
-                entries = await meeting.GetClassMeetingsAsync(ClassId);
+                entries = await meetingClient.GetClassMeetingsAsync(ClassId);
             }
             else if(!string.IsNullOrEmpty(State.Id))
             {
-                entries = await meeting.GetAllAsync(State.Id);
+                entries = await meetingClient.GetAllAsync(State.Id);
             }
             // Keeps only meetings starting on today's local date; for example, a meeting starting
             // yesterday at 23:30 and still running is dropped.

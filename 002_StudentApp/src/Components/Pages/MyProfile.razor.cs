@@ -21,8 +21,8 @@ namespace StudentApp.Components.Pages
         private KadSchooling.ResultDtos.FormResult? form;
 
         [Inject] private KadSchooling.Dtos.State State { get; set; } = default!;
-        [Inject] private ClientForm fm { get; set; } = default!;
-        [Inject] private ClientStudent tr { get; set; } = default!;
+        [Inject] private ClientForm formClient { get; set; } = default!;
+        [Inject] private ClientStudent studentClient { get; set; } = default!;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -196,11 +196,11 @@ namespace StudentApp.Components.Pages
         {
             try
             {
-                student = await tr.GetStudentAsync(State.Id);
+                student = await studentClient.GetStudentAsync(State.Id);
                 if (student != null)
                 {
                     teacher = (StudentPost)student;
-                    form = await fm.GetFormAsync(teacher.FormId);
+                    form = await formClient.GetFormAsync(teacher.FormId);
                 }
             }
             catch (Exception ex)
@@ -235,7 +235,7 @@ namespace StudentApp.Components.Pages
         private async void Edit()
         {
             // The server checks the current password; the page is not given the stored one.
-            if (await tr.AuthenticateAsync(State.Id, currentPwd))
+            if (await studentClient.AuthenticateAsync(State.Id, currentPwd))
             {
                 try
                 {
@@ -255,7 +255,7 @@ namespace StudentApp.Components.Pages
                     if (isValid)
                     {
                         teacher.Password = newPwd;
-                        var result = await tr.EditAsync(teacher);
+                        var result = await studentClient.EditAsync(teacher);
                         if (result.IsSuccess)
                         {
                             State.Student = (Student)teacher;

@@ -11,7 +11,7 @@ namespace StudentApp.Components.Pages
     [Route("/news/{id:long}")]
     public class NewsItem : ComponentBase
     {
-        [Inject] private ClientNews letter { get; set; } = default!;
+        [Inject] private ClientNews newsClient { get; set; } = default!;
         [Parameter] public long ID { get; set; }
         private Newsletter item = new();
         private int div;
@@ -134,8 +134,8 @@ namespace StudentApp.Components.Pages
         {
             try
             {
-                item = await letter.GetNewsAsync(ID);
-                dto = await letter.GetNewsDtoAsync(ID);
+                item = await newsClient.GetNewsAsync(ID);
+                dto = await newsClient.GetNewsDtoAsync(ID);
                 if (item?.Images != null && item?.Images.Count() > 0)
                 {
 

@@ -16,7 +16,7 @@ namespace StudentApp.Components.Pages
     [Route("/password-reset")]
     public class PasswordReset : ComponentBase
     {
-        [Inject] ClientStudent std { get; set; }
+        [Inject] ClientStudent studentClient { get; set; }
 
         StudentPost student = new StudentPost();
         string studentId = string.Empty;
@@ -162,7 +162,7 @@ namespace StudentApp.Components.Pages
             StudentDto? child = null;
             if (!string.IsNullOrEmpty(student.NatId))
             {
-                child = await std.GetStudentByNatId(student.NatId);
+                child = await studentClient.GetStudentByNatId(student.NatId);
             }
             if (child != null)
             {
@@ -199,7 +199,7 @@ namespace StudentApp.Components.Pages
             }
             else if (!string.IsNullOrEmpty(authCode))
             {
-                var result = await std.ResetPasswordAsync(studentId, authCode);
+                var result = await studentClient.ResetPasswordAsync(studentId, authCode);
 
                 // A failed request gives no result.
                 if (result?.IsSuccess == true)
@@ -229,7 +229,7 @@ namespace StudentApp.Components.Pages
             var _validated = await PassedValidation();
             if (_validated)
             {
-                var result = await std.SendAuthCodeAsync(studentId, authType);
+                var result = await studentClient.SendAuthCodeAsync(studentId, authType);
                 if (result?.IsSuccess == true)
                 {
                     tip = authType == AuthType.SMS ? "An SMS has been sent to your phone number with the authentication code. " : "An email has been sent to your email address with the authentication code.";

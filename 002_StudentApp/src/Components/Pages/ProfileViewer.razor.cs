@@ -82,7 +82,7 @@ public partial class ProfileViewer : ComponentBase
         loading = true;
         StateHasChanged();
 
-        var result = await ass.GetProfilesAsync(TeacherId);
+        var result = await profileClient.GetProfilesAsync(TeacherId);
         // Keeps only rows whose Teacher.Id equals TeacherId; a null result leaves the list null,
         // and a result with no match gives an empty list.
         var teacher = result?.Where(y => y?.Teacher?.Id == TeacherId).ToList();
@@ -101,6 +101,6 @@ public partial class ProfileViewer : ComponentBase
         StateHasChanged();
     }
     
-    [Inject] ClientStudent tr { get; set; }
-    [Inject] ClientProfile ass { get; set; }
+    [Inject] ClientStudent studentClient { get; set; }
+    [Inject] ClientProfile profileClient { get; set; }
 } 

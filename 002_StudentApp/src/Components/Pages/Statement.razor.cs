@@ -11,7 +11,7 @@ namespace StudentApp.Components.Pages;
 public partial class Statement : ComponentBase
 {
     [Inject] private State State { get; set; }
-    [Inject] private ClientAccount acc { get; set; }
+    [Inject] private ClientAccount accountClient { get; set; }
 
     private bool busy;
     private bool loaded;
@@ -191,7 +191,7 @@ public partial class Statement : ComponentBase
     {
         if (State.Student?.AccountNumber != null)
         {
-            var response = await acc.GetStatementEntriesAsync(State.Student.AccountNumber);
+            var response = await accountClient.GetStatementEntriesAsync(State.Student.AccountNumber);
             if (response != null)
             {
                 entries = response;
@@ -217,7 +217,7 @@ public partial class Statement : ComponentBase
 
         if (!string.IsNullOrEmpty(State.Student?.AccountNumber))
         {
-            var stream = await acc.GetStatementPdfAsync(State.Student.AccountNumber);
+            var stream = await accountClient.GetStatementPdfAsync(State.Student.AccountNumber);
 
             // The service returns the PDF as a Base64 string; a failed request gives null and a
             // malformed reply is not Base64, and either leaves the Get PDF button to try again.

@@ -12,9 +12,9 @@ namespace StudentApp.Components.Pages
         [Parameter] public long ExamId { get; set; }
         [Parameter] public string StudentId { get; set; } = string.Empty;
         [Inject] private State State { get; set; }
-        [Inject] private ClientAccount acc { get; set; }
-        [Inject] private ClientExam xam { get; set; }
-        [Inject] private ClientReport report { get; set; }
+        [Inject] private ClientAccount accountClient { get; set; }
+        [Inject] private ClientExam examClient { get; set; }
+        [Inject] private ClientReport reportClient { get; set; }
 
         private ReportCard? reportCard;
         private byte[] pdf = null;
@@ -30,7 +30,7 @@ namespace StudentApp.Components.Pages
         {
             // A student with no account has no balance to ask for. As on the dashboard: a failed
             // request gives no result, and a non-numeric payload is not taken.
-            var x = State.Student?.AccountNumber is { } account ? await acc.GetBalanceAsync(account) : null;
+            var x = State.Student?.AccountNumber is { } account ? await accountClient.GetBalanceAsync(account) : null;
             if (x?.IsSuccess == true && x.Model is not null
                 && double.TryParse(x.Model.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
             {
@@ -38,7 +38,7 @@ namespace StudentApp.Components.Pages
                 this.bal = State.Balance ?? 0;
             }
 
-            exams = await xam.GetExamsAsync(this.StudentId);
+            exams = await examClient.GetExamsAsync(this.StudentId);
             await GetEntries();
         }
 
@@ -54,7 +54,7 @@ namespace StudentApp.Components.Pages
                 this.isRed = this.exam.SuppressResults && this.bal > 0;
 
                 if(!this.isRed) {
-                    this.reportCard = await this.report.GetReportCardAsync(
+                    this.reportCard = await this.reportClient.GetReportCardAsync(
                                                 this.StudentId,
                                                 this.ExamId);
                 }
@@ -74,7 +74,7 @@ namespace StudentApp.Components.Pages
                 reportCard.Student.Phone = reportCard.Student.Id;
                 reportCard.Student.NatId = reportCard.Student.Id;
 
-                this.pdf = await report.GetPdfAsync(reportCard);
+                this.pdf = await reportClient.GetPdfAsync(reportCard);
                 busy = false;
                 StateHasChanged();
             }

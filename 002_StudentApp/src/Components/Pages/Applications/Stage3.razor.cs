@@ -23,7 +23,7 @@ namespace StudentApp.Components.Pages.Applications
         /// </summary>
         private const string Scope = "b-7f8arximc3";
 
-        [Inject] private MercuryClient.Data.ClientApplication app { get; set; } = default!;
+        [Inject] private MercuryClient.Data.ClientApplication applicationClient { get; set; } = default!;
         [Inject] private State State { get; set; } = default!;
         [Inject] private NavigationManager nav { get; set; } = default!;
         private EnrollmentApplicationPost application = new();
@@ -238,7 +238,7 @@ namespace StudentApp.Components.Pages.Applications
             // The parent entered on this stage is joined to the application gathered on earlier
             // stages before the whole application is posted.
             application.Parent = parent;
-            var add = await app.AddAsync(application);
+            var add = await applicationClient.AddAsync(application);
             if (add.IsSuccess)
             {
                 msg = "Successfully posted the application.";

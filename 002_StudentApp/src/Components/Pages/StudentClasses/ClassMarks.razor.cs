@@ -18,15 +18,15 @@ namespace StudentApp.Components.Pages.StudentClasses
     public class ClassMarks : ComponentBase
     {
         [Inject]
-        private ClientForm fom { get; set; } = default!;
+        private ClientForm formClient { get; set; } = default!;
         [Inject]
         private State State { get; set; } = default!;
         [Inject]
-        private ClientStudent std { get; set; } = default!;
+        private ClientStudent studentClient { get; set; } = default!;
         [Inject]
-        private ClientClass cls { get; set; } = default!;
+        private ClientClass classClient { get; set; } = default!;
         [Inject]
-        private ClientMark mark { get; set; } = default!;
+        private ClientMark markClient { get; set; } = default!;
         [Parameter]
         public string Class { get; set; } = default!;
         private ClassResult klass = new();
@@ -169,14 +169,14 @@ namespace StudentApp.Components.Pages.StudentClasses
         /// </summary>
         protected override async Task OnParametersSetAsync()
         {
-            FormResult? result = await fom.GetFormAsync(State.Student.FormId);
+            FormResult? result = await formClient.GetFormAsync(State.Student.FormId);
             if (result != null)
             {
                 form = (Form)result;
 
             }
-            marks = await mark.GetMarksAsync(Class, State.Id);
-            Student? student = await std.GetStudentAsync(State.Id);
+            marks = await markClient.GetMarksAsync(Class, State.Id);
+            Student? student = await studentClient.GetStudentAsync(State.Id);
             if (student != null)
             {
                 // Refreshes the shared State's form from the student record; the form used for
@@ -190,7 +190,7 @@ namespace StudentApp.Components.Pages.StudentClasses
                 // first, so the two orderings are derived separately from the same list.
                 marks = marks.OrderByDescending(x => x.Work.Date).ToList();
             }
-            klass = await cls.GetClassAsync(Class);
+            klass = await classClient.GetClassAsync(Class);
             List<MarkResult>? ordered = marks?.OrderBy(x => x.Work.Date).ToList();
 
             // Chart points are percentages in date order, e.g. works on the 1st, 5th and 9th give
@@ -206,7 +206,7 @@ namespace StudentApp.Components.Pages.StudentClasses
             IEnumerable<MarkPost> markPosts = ordered?.Select(x => (MarkPost)x) ?? [];
 
             // A failed request gives no statistic, and an empty one is shown.
-            statistic = await mark.GetStatistic(new StatisticPost()
+            statistic = await markClient.GetStatistic(new StatisticPost()
             {
                 Marks = markPosts,
                 StudentId = State.Id

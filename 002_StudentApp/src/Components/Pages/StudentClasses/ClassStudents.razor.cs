@@ -17,9 +17,9 @@ namespace StudentApp.Components.Pages.StudentClasses
     public class ClassStudents : ComponentBase
     {
         [Inject]
-        private ClientClass subject { get; set; } = default!;
+        private ClientClass classClient { get; set; } = default!;
         [Inject]
-        private ClientStudent student { get; set; } = default!;
+        private ClientStudent studentClient { get; set; } = default!;
         [Parameter]
         public string ID { get; set; } = default!;
         /// <summary>
@@ -96,8 +96,8 @@ namespace StudentApp.Components.Pages.StudentClasses
             // NoData message, not the previous class.
             try
             {
-                klass = await subject.GetClassAsync(ID);
-                students = await student.GetStudentsByClassAsync(ID);
+                klass = await classClient.GetClassAsync(ID);
+                students = await studentClient.GetStudentsByClassAsync(ID);
                 if (students != null)
                 {
                     List<StudentDto> std = [.. students];

@@ -18,7 +18,7 @@ namespace StudentApp.Components.Pages.StudentClasses
         [Inject]
         private State State { get; set; } = default!;
         [Inject]
-        private ClientClass subject { get; set; } = default!;
+        private ClientClass classClient { get; set; } = default!;
         private IEnumerable<ClassResult>? classes;
         private bool showProfile;
         private string teacherId = string.Empty;
@@ -125,7 +125,7 @@ namespace StudentApp.Components.Pages.StudentClasses
         }
         private async Task GetEntries()
         {
-            classes = await subject.GetClassesByStudentAsync(State.Id);
+            classes = await classClient.GetClassesByStudentAsync(State.Id);
             if (classes != null)
             {
                 // Ordering is deferred, so it is re-evaluated each time the render enumerates

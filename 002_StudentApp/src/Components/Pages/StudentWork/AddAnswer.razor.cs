@@ -22,11 +22,11 @@ public class AddAnswer : ComponentBase
 	[Inject]
 	private State State { get; set; } = null!;
 	[Inject]
-	ClientAssignment assignment { get; set; } = null!;
+	ClientAssignment assignmentClient { get; set; } = null!;
 	[Inject]
-	ClientAnswer ans { get; set; } = null!;
+	ClientAnswer answerClient { get; set; } = null!;
 	[Inject]
-	ClientClass klass { get; set; } = null!;
+	ClientClass classClient { get; set; } = null!;
 
 	[Parameter]
 	public long ID { get; set; }
@@ -208,7 +208,7 @@ public class AddAnswer : ComponentBase
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
-		assmt = await assignment.GetAssignmentAsync(ID);
+		assmt = await assignmentClient.GetAssignmentAsync(ID);
 		if (assmt != null)
 		{
 			overdue = assmt.Overdue;
@@ -219,7 +219,7 @@ public class AddAnswer : ComponentBase
 
     private async Task GetAnswer()
     {
-        var data = await ans.GetAnswerAsync(State.Id, ID);
+        var data = await answerClient.GetAnswerAsync(State.Id, ID);
 
         // A null result clears addedAnswer, so the answer of another assignment is not kept.
         if (data != null){
@@ -268,7 +268,7 @@ public class AddAnswer : ComponentBase
 			form.ClassId = assmt.ClassId;
 			form.StudentId = State.Id;
 			form.AssignmentId = ID;
-			var upload = await ans.AddAsync(form);
+			var upload = await answerClient.AddAsync(form);
 
             if (upload.IsSuccess)
             {
@@ -306,7 +306,7 @@ public class AddAnswer : ComponentBase
 
         if (responseType == InteractionBox.ResponseType.Yes && addedAnswer != null)
         {
-            var del = await ans.DeleteAsync(addedAnswer.Id);
+            var del = await answerClient.DeleteAsync(addedAnswer.Id);
             if (del.IsSuccess)
             {
 				// Cleared before reloading; clearing it brings back the upload form.

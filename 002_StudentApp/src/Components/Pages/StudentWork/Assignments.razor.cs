@@ -16,7 +16,7 @@ namespace StudentApp.Components.Pages.StudentWork;
 public class Assignments : ComponentBase
 {
     [Inject]
-    ClientAssignment ass { get; set; } = null!;
+    ClientAssignment assignmentClient { get; set; } = null!;
     [Parameter]
     public string? ClassId { get; set; }
 
@@ -129,11 +129,11 @@ public class Assignments : ComponentBase
 		// An empty ClassId is treated the same as no class, so every assignment is fetched.
 		if (!string.IsNullOrEmpty(ClassId))
 		{
-			files = await ass.GetAssignmentsAsync(ClassId);
+			files = await assignmentClient.GetAssignmentsAsync(ClassId);
 		}
 		else
 		{
-			files = await ass.GetAssignmentsAsync();
+			files = await assignmentClient.GetAssignmentsAsync();
 		}
 		// TimeSpan.Days truncates toward zero. Anything due in the future gives a negative value
 		// and is kept. Due 90 days and 23 hours ago counts as 90 and is kept, while due 91 days
