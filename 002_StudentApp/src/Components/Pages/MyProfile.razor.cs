@@ -11,7 +11,7 @@ namespace StudentApp.Components.Pages
     [Route("/profile")]
     public class MyProfile : ComponentBase
     {
-        private StudentPost teacher = new StudentPost();
+        private StudentPost profile = new StudentPost();
         private string cssClass = string.Empty;
         private string msg = string.Empty;
         private string currentPwd = string.Empty;
@@ -45,29 +45,29 @@ namespace StudentApp.Components.Pages
             builder.AddAttribute(8, "class", "card");
             builder.OpenComponent<EmbedMedia>(9);
             builder.AddComponentParameter(10, "CssClass", "card-img-top img-fluid");
-            builder.AddComponentParameter(11, "Data", teacher.Data);
-            builder.AddComponentParameter(12, "Name", teacher.ProfilePic);
+            builder.AddComponentParameter(11, "Data", profile.Data);
+            builder.AddComponentParameter(12, "Name", profile.ProfilePic);
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseElement();
 
             builder.OpenElement(13, "div");
             builder.AddAttribute(14, "class", "col-9 card");
-            AddDetailRow(builder, 15, "ID:", teacher.Id);
-            AddDetailRow(builder, 16, "Account No.:", teacher.AccountNumber);
-            AddDetailRow(builder, 17, "First Name:", teacher.FirstName);
-            AddDetailRow(builder, 18, "Surname:", teacher.Surname);
-            AddDetailRow(builder, 19, "Sex:", teacher.Sex.ToString());
-            AddDetailRow(builder, 20, "DOB:", teacher.Dob?.ToString("dd/MM/yyyy"));
-            AddDetailRow(builder, 21, "National Identification:", teacher.NatId);
-            AddLinkRow(builder, 22, "Phone:", "tel:" + teacher.Phone, teacher.Phone);
-            AddLinkRow(builder, 23, "Email:", "mailto:" + teacher.Email, teacher.Email);
-            AddDetailRow(builder, 24, "DOJ:", teacher.Doj.ToString("dd/MM/yyyy"));
+            AddDetailRow(builder, 15, "ID:", profile.Id);
+            AddDetailRow(builder, 16, "Account No.:", profile.AccountNumber);
+            AddDetailRow(builder, 17, "First Name:", profile.FirstName);
+            AddDetailRow(builder, 18, "Surname:", profile.Surname);
+            AddDetailRow(builder, 19, "Sex:", profile.Sex.ToString());
+            AddDetailRow(builder, 20, "DOB:", profile.Dob?.ToString("dd/MM/yyyy"));
+            AddDetailRow(builder, 21, "National Identification:", profile.NatId);
+            AddLinkRow(builder, 22, "Phone:", "tel:" + profile.Phone, profile.Phone);
+            AddLinkRow(builder, 23, "Email:", "mailto:" + profile.Email, profile.Email);
+            AddDetailRow(builder, 24, "DOJ:", profile.Doj.ToString("dd/MM/yyyy"));
             AddDetailRow(builder, 25, "Class:", form?.Name);
             builder.OpenElement(26, "div");
             builder.AddAttribute(27, "class", "row");
             builder.AddMarkupContent(28, "<div class=\"col-6 text-end\">Status:</div>");
-            if (teacher.IsActive)
+            if (profile.IsActive)
             {
                 builder.AddMarkupContent(29, "<div class=\"col-6 text-success fw-bold\">Active</div>");
             }
@@ -83,7 +83,7 @@ namespace StudentApp.Components.Pages
             builder.OpenComponent<EditForm>(33);
             builder.AddComponentParameter(34, "Enhance", true);
             builder.AddComponentParameter(35, "FormName", "form");
-            builder.AddComponentParameter(36, "Model", teacher);
+            builder.AddComponentParameter(36, "Model", profile);
             builder.AddComponentParameter(37, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, Edit));
             builder.AddComponentParameter(38, "ChildContent", (RenderFragment<EditContext>)(context => BuildEditFields));
             builder.CloseComponent();
@@ -109,11 +109,11 @@ namespace StudentApp.Components.Pages
             builder.CloseElement();
 
             AddInputField(builder, 9, "form-floating col-md-6", "text", "natId", "National Identification", false,
-                teacher.NatId, value => teacher.NatId = value, "natId", "National Identification");
+                profile.NatId, value => profile.NatId = value, "natId", "National Identification");
             AddInputField(builder, 10, "form-floating col-md-6", "tel", "phone", "Phone", false,
-                teacher.Phone, value => teacher.Phone = value, "phone", "Phone");
+                profile.Phone, value => profile.Phone = value, "phone", "Phone");
             AddInputField(builder, 11, "form-floating col-md-6", "email", "email", "Email", false,
-                teacher.Email, value => teacher.Email = value, "email", "Email");
+                profile.Email, value => profile.Email = value, "email", "Email");
             AddInputField(builder, 12, "form-floating col-md-5", "password", "pwd", "Password", true,
                 newPwd, value => newPwd = value, "pwd", "Password");
             AddInputField(builder, 13, "form-floating col-md-5", "password", "cpwd", "Current Password", true,
@@ -199,8 +199,8 @@ namespace StudentApp.Components.Pages
                 student = await studentClient.GetStudentAsync(State.Id);
                 if (student != null)
                 {
-                    teacher = (StudentPost)student;
-                    form = await formClient.GetFormAsync(teacher.FormId);
+                    profile = (StudentPost)student;
+                    form = await formClient.GetFormAsync(profile.FormId);
                 }
             }
             catch (Exception ex)
@@ -213,14 +213,14 @@ namespace StudentApp.Components.Pages
             try
             {
                 file = e.File;
-                using var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
-                byte[] buffers = new byte[file.Size];
-                await memoryStream.ReadExactlyAsync(buffers);
+                using var stream = file.OpenReadStream(Validation.MaxFileSize);
+                byte[] bytes = new byte[file.Size];
+                await stream.ReadExactlyAsync(bytes);
 
-                if (buffers.Any())
+                if (bytes.Any())
                 {
-                    teacher.Data = buffers;
-                    teacher.ProfilePic = $"{teacher.Id}-{file.Name}";
+                    profile.Data = bytes;
+                    profile.ProfilePic = $"{profile.Id}-{file.Name}";
                 }
             }
             catch (Exception ex)
@@ -240,13 +240,13 @@ namespace StudentApp.Components.Pages
                 try
                 {
                     bool isValid = true;
-                    if (!string.IsNullOrEmpty(teacher.Email) && !Validation.IsEmail(teacher.Email))
+                    if (!string.IsNullOrEmpty(profile.Email) && !Validation.IsEmail(profile.Email))
                     {
                         msg = "The email provided is invalid.";
                         isValid = false;
                     }
 
-                    if (!string.IsNullOrEmpty(teacher.Phone) && !Validation.IsPhone(teacher.Phone))
+                    if (!string.IsNullOrEmpty(profile.Phone) && !Validation.IsPhone(profile.Phone))
                     {
                         msg = "The phone provided is invalid. The phone should start with country code e.g. +263 for Zimbabwean or +27 for South African phone numbers";
                         isValid = false;
@@ -254,11 +254,11 @@ namespace StudentApp.Components.Pages
 
                     if (isValid)
                     {
-                        teacher.Password = newPwd;
-                        var result = await studentClient.EditAsync(teacher);
+                        profile.Password = newPwd;
+                        var result = await studentClient.EditAsync(profile);
                         if (result.IsSuccess)
                         {
-                            State.Student = (Student)teacher;
+                            State.Student = (Student)profile;
                             msg = "Successfully edited the account.";
                             cssClass = "text-success";
                         }

@@ -14,7 +14,7 @@ namespace StudentApp.Components.Pages
         [Inject] private ClientNews newsClient { get; set; } = default!;
         [Parameter] public long ID { get; set; }
         private Newsletter item = new();
-        private int div;
+        private int columnWidth;
         private bool loading = true;
         private NewsDto? dto;
 
@@ -108,7 +108,7 @@ namespace StudentApp.Components.Pages
                 foreach (var image in item.Images!)
                 {
                     builder.OpenElement(47, "div");
-                    builder.AddAttribute(48, "class", "col-md-" + div);
+                    builder.AddAttribute(48, "class", "col-md-" + columnWidth);
                     builder.OpenElement(49, "div");
                     builder.AddAttribute(50, "class", "card");
                     builder.OpenElement(51, "div");
@@ -142,11 +142,11 @@ namespace StudentApp.Components.Pages
                     int? cnt = item?.Images.Count();
                     if (cnt < 3)
                     {
-                        div = 12 / cnt.Value;
+                        columnWidth = 12 / cnt.Value;
                     }
                     else
                     {
-                        div = 6;
+                        columnWidth = 6;
                     }
                 }
             }

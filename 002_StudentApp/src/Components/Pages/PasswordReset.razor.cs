@@ -159,15 +159,15 @@ namespace StudentApp.Components.Pages
 
         private async Task Search()
         {
-            StudentDto? child = null;
+            StudentDto? found = null;
             if (!string.IsNullOrEmpty(student.NatId))
             {
-                child = await studentClient.GetStudentByNatId(student.NatId);
+                found = await studentClient.GetStudentByNatId(student.NatId);
             }
-            if (child != null)
+            if (found != null)
             {
-                searched = child;
-                studentId = child.Id;
+                searched = found;
+                studentId = found.Id;
             }
         }
 

@@ -70,14 +70,14 @@ public partial class ProfileViewer : ComponentBase
     protected override async Task OnParametersSetAsync()
     {
         if (View)
-            await GetAssessments();
+            await GetProfiles();
     }
 
     /// <summary>
     /// The loading flag and the two StateHasChanged calls show the busy indicator during the await
     /// and swap in the profiles after it.
     /// </summary>
-    private async Task GetAssessments()
+    private async Task GetProfiles()
     {
         loading = true;
         StateHasChanged();
@@ -85,16 +85,16 @@ public partial class ProfileViewer : ComponentBase
         var result = await profileClient.GetProfilesAsync(TeacherId);
         // Keeps only rows whose Teacher.Id equals TeacherId; a null result leaves the list null,
         // and a result with no match gives an empty list.
-        var teacher = result?.Where(y => y?.Teacher?.Id == TeacherId).ToList();
-        var teacherName = teacher?.Select(x => x.Teacher).FirstOrDefault();
+        var profiles = result?.Where(y => y?.Teacher?.Id == TeacherId).ToList();
+        var teacher = profiles?.Select(x => x.Teacher).FirstOrDefault();
 
-        localTeacher = teacherName;
+        localTeacher = teacher;
         // With no matching row, Teacher becomes a new empty TeacherDto so the holders always get a
         // non-null Teacher.
         teacherProfileDto = new TeacherProfileDto
         {
-            Teacher = teacherName ?? new TeacherDto(),
-            Profiles = teacher
+            Teacher = teacher ?? new TeacherDto(),
+            Profiles = profiles
         };
 
         loading = false;

@@ -16,7 +16,7 @@ public partial class Statement : ComponentBase
     private bool busy;
     private bool loaded;
     private byte[] data;
-    private string nome;
+    private string fileName;
     private IEnumerable<StatementEntry> entries;
 
     /// <summary>
@@ -100,7 +100,7 @@ public partial class Statement : ComponentBase
                 builder.AddAttribute(49, "class", "text-center");
                 builder.OpenComponent<EmbedMedia>(50);
                 builder.AddComponentParameter(51, "Data", data);
-                builder.AddComponentParameter(52, "Name", nome);
+                builder.AddComponentParameter(52, "Name", fileName);
                 builder.AddComponentParameter(53, "ShowDownloadButton", true);
                 builder.CloseComponent();
                 builder.CloseElement();
@@ -210,18 +210,18 @@ public partial class Statement : ComponentBase
 
         // The file name is built before the account check, so with no account number it becomes
         // "-Statement.pdf".
-        nome = State.Student?.AccountNumber + "-Statement.pdf";
+        fileName = State.Student?.AccountNumber + "-Statement.pdf";
 
         // Shows the busy overlay before the request starts.
         StateHasChanged();
 
         if (!string.IsNullOrEmpty(State.Student?.AccountNumber))
         {
-            var stream = await accountClient.GetStatementPdfAsync(State.Student.AccountNumber);
+            var base64 = await accountClient.GetStatementPdfAsync(State.Student.AccountNumber);
 
             // The service returns the PDF as a Base64 string; a failed request gives null and a
             // malformed reply is not Base64, and either leaves the Get PDF button to try again.
-            try { data = Convert.FromBase64String(stream!); }
+            try { data = Convert.FromBase64String(base64!); }
             catch (Exception ex) when (ex is ArgumentNullException or FormatException) { }
 
         }

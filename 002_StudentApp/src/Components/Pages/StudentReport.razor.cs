@@ -30,11 +30,11 @@ namespace StudentApp.Components.Pages
         {
             // A student with no account has no balance to ask for. As on the dashboard: a failed
             // request gives no result, and a non-numeric payload is not taken.
-            var x = State.Student?.AccountNumber is { } account ? await accountClient.GetBalanceAsync(account) : null;
-            if (x?.IsSuccess == true && x.Model is not null
-                && double.TryParse(x.Model.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
+            var result = State.Student?.AccountNumber is { } account ? await accountClient.GetBalanceAsync(account) : null;
+            if (result?.IsSuccess == true && result.Model is not null
+                && double.TryParse(result.Model.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var balance))
             {
-                State.Balance ??= y;
+                State.Balance ??= balance;
                 this.bal = State.Balance ?? 0;
             }
 

@@ -26,13 +26,13 @@ namespace StudentApp.Components.Pages.Applications
             // Files up to Validation.MaxFileSize, above the default 500 KB cap, are read fully into
             // memory; a larger one is not read.
             if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; StateHasChanged(); return; }
-            using var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
-            var buffers = new byte[memoryStream.Length];
-            await memoryStream.ReadExactlyAsync(buffers);
+            using var stream = file.OpenReadStream(Validation.MaxFileSize);
+            var bytes = new byte[stream.Length];
+            await stream.ReadExactlyAsync(bytes);
             // An empty file leaves any earlier photo in place.
-            if(buffers.Any())
+            if(bytes.Any())
             {
-                application.Photo = buffers;
+                application.Photo = bytes;
                 application.PicName = file.Name;
 
             }

@@ -195,10 +195,10 @@ namespace StudentApp.Components.Pages.StudentClasses
 
             // Chart points are percentages in date order, e.g. works on the 1st, 5th and 9th give
             // points [p1, p5, p9]; when marks is null the previous points are kept.
-            List<int>? pcentages = marks?.OrderBy(x => x.Work.Date).Select(x => x.Percentage).ToList();
-            if (pcentages != null)
+            List<int>? percentages = marks?.OrderBy(x => x.Work.Date).Select(x => x.Percentage).ToList();
+            if (percentages != null)
             {
-                points = pcentages;
+                points = percentages;
             }
 
             // With no marks an empty sequence is posted, so the statistic call is still made with

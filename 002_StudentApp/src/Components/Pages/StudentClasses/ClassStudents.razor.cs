@@ -100,12 +100,12 @@ namespace StudentApp.Components.Pages.StudentClasses
                 students = await studentClient.GetStudentsByClassAsync(ID);
                 if (students != null)
                 {
-                    List<StudentDto> std = [.. students];
+                    List<StudentDto> sorted = [.. students];
                     // Ordinal-insensitive culture comparison via string.CompareTo; a null FullName
                     // on the left would throw and be swallowed by the catch, leaving the list
                     // unsorted.
-                    std.Sort((x, y) => x.FullName.CompareTo(y.FullName));
-                    students = std;
+                    sorted.Sort((x, y) => x.FullName.CompareTo(y.FullName));
+                    students = sorted;
                 }
             }
             catch { klass = new(); students = null; }

@@ -32,7 +32,7 @@ public class AddAnswer : ComponentBase
 	public long ID { get; set; }
 
 	AnswerPost form = new();
-	Assignment? assmt;
+	Assignment? assignment;
 	bool overdue;
 	string msg = string.Empty;
     string cssClass = string.Empty;
@@ -59,24 +59,24 @@ public class AddAnswer : ComponentBase
 			page.AddMarkupContent(7, "<h4>The Assignment</h4>\r\n        ");
 			page.OpenElement(8, "div");
 			page.AddAttribute(9, "class", "card col-4 text-center thumb-item");
-			if (assmt != null)
+			if (assignment != null)
 			{
 				page.OpenElement(10, "div");
 				page.AddAttribute(11, "class", "card-body " + css);
 				page.OpenComponent<Thumb>(12);
-				page.AddComponentParameter(13, "FileType", assmt.Type);
+				page.AddComponentParameter(13, "FileType", assignment.Type);
 				page.CloseComponent();
 				page.AddMarkupContent(14, "\r\n                    ");
 				page.OpenElement(15, "div");
 				page.AddAttribute(16, "class");
-				page.AddContent(17, assmt.Name);
+				page.AddContent(17, assignment.Name);
 				page.CloseElement();
 				page.AddMarkupContent(18, "\r\n                    ");
 				page.OpenElement(19, "div");
 				page.AddMarkupContent(20, "\r\n                        Added: ");
 				page.OpenElement(21, "span");
 				page.AddAttribute(22, "class", "fw-bold");
-				page.AddContent(23, assmt.DateAdded.ToString("dd/MM/yyyy HH:mm"));
+				page.AddContent(23, assignment.DateAdded.ToString("dd/MM/yyyy HH:mm"));
 				page.CloseElement();
 				page.CloseElement();
 				page.AddMarkupContent(24, "\r\n                    ");
@@ -84,7 +84,7 @@ public class AddAnswer : ComponentBase
 				page.AddMarkupContent(26, "\r\n                        Due: ");
 				page.OpenElement(27, "span");
 				page.AddAttribute(28, "class", "fw-bold");
-				page.AddContent(29, assmt.DueDate.ToString("dd/MM/yyyy HH:mm"));
+				page.AddContent(29, assignment.DueDate.ToString("dd/MM/yyyy HH:mm"));
 				page.CloseElement();
 				page.CloseElement();
 				page.AddMarkupContent(30, "\r\n                    ");
@@ -92,7 +92,7 @@ public class AddAnswer : ComponentBase
 				page.AddMarkupContent(32, "\r\n                        Time Remaining: ");
 				page.OpenElement(33, "span");
 				page.AddAttribute(34, "class", "fw-bold");
-				page.AddContent(35, assmt.TimeRemaining);
+				page.AddContent(35, assignment.TimeRemaining);
 				page.CloseElement();
 				page.CloseElement();
 				page.CloseElement();
@@ -208,10 +208,10 @@ public class AddAnswer : ComponentBase
     /// </summary>
     protected override async Task OnParametersSetAsync()
     {
-		assmt = await assignmentClient.GetAssignmentAsync(ID);
-		if (assmt != null)
+		assignment = await assignmentClient.GetAssignmentAsync(ID);
+		if (assignment != null)
 		{
-			overdue = assmt.Overdue;
+			overdue = assignment.Overdue;
 			css = overdue ? "text-danger" : "text-black";
 		}
 		await GetAnswer();
@@ -219,11 +219,11 @@ public class AddAnswer : ComponentBase
 
     private async Task GetAnswer()
     {
-        var data = await answerClient.GetAnswerAsync(State.Id, ID);
+        var answer = await answerClient.GetAnswerAsync(State.Id, ID);
 
         // A null result clears addedAnswer, so the answer of another assignment is not kept.
-        if (data != null){
-			addedAnswer = (AnswerPost)data;
+        if (answer != null){
+			addedAnswer = (AnswerPost)answer;
         }
         else
         {
@@ -237,35 +237,35 @@ public class AddAnswer : ComponentBase
         // The read limit is Validation.MaxFileSize, because the stream's default limit would throw
         // for larger files; a file over it is not read.
         if (file.Size > Validation.MaxFileSize) { msg = Validation.FileTooLarge; cssClass = "text-danger"; StateHasChanged(); return; }
-        var memoryStream = file.OpenReadStream(Validation.MaxFileSize);
+        var stream = file.OpenReadStream(Validation.MaxFileSize);
         try
         {
-            var buffers = new byte[memoryStream.Length];
+            var bytes = new byte[stream.Length];
             // With throwOnEndOfStream set to false, a stream that ends early stops the read
             // instead of throwing, and the rest of the buffer stays zero.
-            await memoryStream.ReadAtLeastAsync(buffers, buffers.Length, false);
+            await stream.ReadAtLeastAsync(bytes, bytes.Length, false);
             // An empty file leaves any data and name chosen earlier on the form.
-            if (buffers.Any())
+            if (bytes.Any())
             {
-                form.Data = buffers;
+                form.Data = bytes;
                 form.FileName = file.Name;                
             }
             StateHasChanged();
         }
         finally
         {
-            memoryStream?.Dispose();
+            stream?.Dispose();
         }
     }
 
     private async void Post()
     {
 		// Without a loaded assignment nothing is sent, and the message stays as it was.
-		if (assmt != null)
+		if (assignment != null)
 		{
 			// The ids are filled in here from the loaded assignment, the signed-in student and the
 			// route, so the form supplies only the file.
-			form.ClassId = assmt.ClassId;
+			form.ClassId = assignment.ClassId;
 			form.StudentId = State.Id;
 			form.AssignmentId = ID;
 			var upload = await answerClient.AddAsync(form);

@@ -24,7 +24,7 @@ public class Assignments : ComponentBase
     /// Holds a deferred query. The date filter and sort run again each time it is enumerated, so
     /// the current time is read again at each render.
     /// </summary>
-    IEnumerable<AssignmentDto>? files;
+    IEnumerable<AssignmentDto>? assignments;
     /// <summary>
     /// Starts as true and is never set back. After a later route change, the previous list stays on
     /// screen until the new one is assigned.
@@ -54,13 +54,13 @@ public class Assignments : ComponentBase
                 page.AddComponentParameter(12, "Visible", loading);
                 page.CloseComponent();
             }
-            else if (files != null)
+            else if (assignments != null)
             {
                 // The same sequence numbers repeat on each pass of the loop, which is what the
                 // renderer expects inside a loop body.
-                foreach (var x in files)
+                foreach (var x in assignments)
                 {
-                    var y = x.Overdue ? "text-danger" : "text-black";
+                    var css = x.Overdue ? "text-danger" : "text-black";
                     page.OpenElement(13, "div");
                     page.AddAttribute(14, "class", "col-md-2 col-6");
                     page.OpenElement(15, "div");
@@ -68,7 +68,7 @@ public class Assignments : ComponentBase
                     page.OpenElement(17, "a");
                     page.AddAttribute(18, "href", "/assignments/answer/" + x.Id.ToString());
                     page.OpenElement(19, "div");
-                    page.AddAttribute(20, "class", "card-body " + y);
+                    page.AddAttribute(20, "class", "card-body " + css);
                     page.OpenComponent<Thumb>(21);
                     page.AddComponentParameter(22, "FileType", x.Type);
                     page.CloseComponent();
@@ -129,16 +129,16 @@ public class Assignments : ComponentBase
 		// An empty ClassId is treated the same as no class, so every assignment is fetched.
 		if (!string.IsNullOrEmpty(ClassId))
 		{
-			files = await assignmentClient.GetAssignmentsAsync(ClassId);
+			assignments = await assignmentClient.GetAssignmentsAsync(ClassId);
 		}
 		else
 		{
-			files = await assignmentClient.GetAssignmentsAsync();
+			assignments = await assignmentClient.GetAssignmentsAsync();
 		}
 		// TimeSpan.Days truncates toward zero. Anything due in the future gives a negative value
 		// and is kept. Due 90 days and 23 hours ago counts as 90 and is kept, while due 91 days
 		// ago is dropped. The latest due date comes first.
-		files = files?.Where(x => (DateTime.UtcNow - x.DueDate).Days <= 90)
+		assignments = assignments?.Where(x => (DateTime.UtcNow - x.DueDate).Days <= 90)
             .OrderByDescending(x => x.DueDate);
         loading = false;
 		StateHasChanged();
