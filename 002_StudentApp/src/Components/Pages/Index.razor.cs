@@ -523,10 +523,10 @@ public class Index : ComponentBase
       if (!string.IsNullOrEmpty(State.Student.AccountNumber))
       {
          var result = await accountClient.GetBalanceAsync(State.Student.AccountNumber);
-         // A failed request gives no result. The model is read as an object and its string form is
-         // parsed as a number; a non-numeric payload leaves the balance unknown.
-         if (result?.IsSuccess == true && (object)result.Model != null
-            && double.TryParse(((object)result.Model).ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double balance))
+         // A failed request gives no result. The model's string form is parsed as a number; a
+         // non-numeric payload leaves the balance unknown.
+         if (result?.IsSuccess == true && result.Model != null
+            && double.TryParse(result.Model.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double balance))
          {
             // `??=` only stores the fetched balance when none is cached. `RefreshLinks` clears
             // `State.Balance` first so a refresh replaces it. On first load, an existing cached

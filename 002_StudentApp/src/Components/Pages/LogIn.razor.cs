@@ -134,8 +134,7 @@ namespace StudentApp.Components.Pages
             try
             {
                 // Authenticate the student login credentials
-                var logIn = await studentClient.AuthenticateAsync(student.Id, student.Password);
-                if (logIn)
+                if (await studentClient.AuthenticateAsync(student.Id, student.Password))
                 {
                     // Get the student and their form
                     var user = await studentClient.GetStudentAsync(student.Id);

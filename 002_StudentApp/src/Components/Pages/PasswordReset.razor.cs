@@ -226,8 +226,7 @@ namespace StudentApp.Components.Pages
         {
             tip = string.Empty;
             msg = string.Empty;
-            var _validated = await PassedValidation();
-            if (_validated)
+            if (await PassedValidation())
             {
                 var result = await studentClient.SendAuthCodeAsync(studentId, authType);
                 if (result?.IsSuccess == true)
